@@ -1,0 +1,18 @@
+using UnityEngine;
+
+public class GeneralRPC : MonoBehaviour
+{
+	[RPC]
+	private void DestroySelf()
+	{
+		// Destruction happens at the end of the current frame.
+		Object.Destroy(base.gameObject);
+	}
+
+	[RPC]
+	private void Disable()
+	{
+		// Object stays in the scene, only inactive.
+		base.gameObject.SetActive(value: false);
+	}
+}
