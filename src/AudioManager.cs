@@ -14,7 +14,9 @@ public class AudioManager : MonoBehaviour
         None,
         TitleScreen,
         NiceEnding,
-        MeanEnding
+        MeanEnding,
+        ChillEnd = NiceEnding,
+        MeanEnd = MeanEnding
     }
     
     enum eSettingMask

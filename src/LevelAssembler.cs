@@ -43,6 +43,7 @@ public class LevelAssembler : MonoBehaviour
     public enum eAssemblerState
     {
         WaitingToAssemble,
+        NeedsAssembly = WaitingToAssemble,
         Assembling,
         AssemblyComplete,
         Destroying,

@@ -14,6 +14,9 @@ public class LevelChunk : MonoBehaviour
         BigCaveMaze
 	}
 	
+	// Size in world units of one chunk cell; chunks are laid out on this grid.
+	public static int safeSize = 20;
+
 	public eTileSet tileSet;
 
 	public List<Vector2> exits;

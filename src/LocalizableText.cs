@@ -14,8 +14,7 @@ public partial class LocalizableText {
 	/// </summary>
 	public static void RefreshLoc(SystemLanguage pLang)
 	{
-		// The shared table is never created in the code shown, so this needs it built beforehand.
-		if (sLocTable.ContainsKey(pLang))
+		if (LocTable.ContainsKey(pLang))
 			sLocTable[pLang].Clear();
 		else
 			sLocTable[pLang] = new Dictionary<string, string>();
@@ -131,5 +130,21 @@ public partial class LocalizableText {
     }
 
 	private static Dictionary<SystemLanguage, Dictionary<string, string>> sLocTable;
+
+	/// <summary>
+	/// Every loaded language's table, made on first use with the current language loaded.
+	/// </summary>
+	public static Dictionary<SystemLanguage, Dictionary<string, string>> LocTable
+	{
+		get
+		{
+			if (sLocTable == null)
+			{
+				sLocTable = new Dictionary<SystemLanguage, Dictionary<string, string>>();
+				RefreshLoc(sCurrentLanguage);
+			}
+			return sLocTable;
+		}
+	}
 	public string m_key;
 }

@@ -14,6 +14,7 @@ public class NetworkManager : MonoBehaviour {
 	const string kHelpTextName = "helpText";
 
 	public static NetworkManager staticManager;
+	public static NetworkManager instance { get { return staticManager; } }
 	public bool DEBUG_shouldAutoStartServer;
 	public GameObject playerPrefab;
 	public GameObject spawner;
@@ -334,13 +335,21 @@ public class NetworkManager : MonoBehaviour {
 	/// Tracks the instance in transientObjects only when that list exists; otherwise the object is
 	/// just created.
 	/// </summary>
-	public static UnityEngine.Object InstansiateAsTransient (UnityEngine.Object prefab, Vector3 position, Quaternion rotation, int networkViewIndex)
+	public static UnityEngine.Object InstansiateAsTransient (UnityEngine.Object prefab, Vector3 position, Quaternion rotation, int networkViewIndex = 0)
 	{
 		Object o = Object.Instantiate(prefab, position, rotation);
 		if (LevelAssemblerRuleSetBase.transientObjects != null) {
 			LevelAssemblerRuleSetBase.transientObjects.Add(o as GameObject);
 		}
 		return o;
+	}
+
+	/// <summary>
+	/// With no network play, the instance is made here and tracked with the level like any transient.
+	/// </summary>
+	public GameObject InstansiateRPC(Object prefab, Vector3 position, Quaternion rotation)
+	{
+		return InstansiateAsTransient(prefab, position, rotation) as GameObject;
 	}
 
 	public void LevelHasGoneBusto (int bustoStateAsInt, bool serverRequested = false)

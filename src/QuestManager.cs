@@ -16,7 +16,9 @@ public class QuestManager : MonoBehaviour
         EliteKilled,
         GunFired,
         FoundRiduclousTreasure,
-        SmashedDestructible
+        SmashedDestructible,
+        None,
+        RegularKilled = EnemyKilled
     }
 
     public static QuestManager staticReference;

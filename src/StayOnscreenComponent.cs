@@ -102,6 +102,16 @@ public partial class StayOnscreenComponent : MonoBehaviour
         return localCamera.isOnScreen(sr.sprite.bounds);
     }
 
+    private bool IsBoxColliderOnScreen()
+    {
+        return localCamera.isOnScreen(boxCollider.bounds);
+    }
+
+    private bool IsCircleColliderOnScreen()
+    {
+        return localCamera.isOnScreen(circleCollider.bounds);
+    }
+
     /// <summary>
     /// The sprite is checked before the box collider and the box collider before the circle
     /// collider; an override takes effect only if its component is present. This runs, and can

@@ -50,7 +50,7 @@ public static class Utility {
 	/// <param name='v'>
 	/// A vector to flatten.
 	/// </param>
-	public static Vector2 Flatten(Vector3 v) {
+	public static Vector2 Flatten(this Vector3 v) {
 		return new Vector2(v.x, v.y);
 	}
 	
@@ -205,7 +205,7 @@ public static class Utility {
 	/// <param name="parent">The transform parent to use as a transformation matrix</param>
 	/// <param name="rect">The local rectangle selected in the parent xy plane</param>
 	/// <param name="cam">Cam.</param>
-	public static Rect LocalRectToScreen(Transform parent, Rect rect, Camera cam) {
+	public static Rect LocalRectToScreen(this Transform parent, Rect rect, Camera cam) {
 		Rect ret = new Rect();
 		// The local top-left and bottom-right corners are projected; x/y use the first, xMax/yMax
 		// the second.
@@ -220,11 +220,18 @@ public static class Utility {
 	}
 	
 	/// <summary>
+	/// Whether two points are the same, within the engine's vector tolerance.
+	/// </summary>
+	public static bool IsEqualTo(this Vector2 a, Vector2 b) {
+		return a == b;
+	}
+
+	/// <summary>
 	/// Simply finds a transform higher in the hierarchy testing for null parents.
 	/// </summary>
 	/// <returns>The progenitor's transform.</returns>
 	/// <param name="t">The point where the search is to be bootstrapped.</param>
-	public static Transform GetProgenitor(Transform t) {
+	public static Transform GetProgenitor(this Transform t) {
 		// Recurses to the topmost ancestor; a transform with no parent returns itself.
 		if(t.parent == null) {
 			return t;
@@ -352,7 +359,7 @@ public static class Utility {
 	/// <param name="pObject"></param>
 	/// <param name="pAction"></param>
 	/// <typeparam name="T"></typeparam>
-	public static void NullGuard<T>(Component pObject, NullGuardedAction<T> pAction) {
+	public static void NullGuard<T>(this Component pObject, NullGuardedAction<T> pAction) {
 		if(!pObject) {
 			return;
 		}
@@ -368,7 +375,7 @@ public static class Utility {
 	/// <param name="pObject"></param>
 	/// <param name="pAction"></param>
 	/// <typeparam name="T"></typeparam>
-	public static void NullGuard<T>(GameObject pObject, NullGuardedAction<T> pAction) {
+	public static void NullGuard<T>(this GameObject pObject, NullGuardedAction<T> pAction) {
 		if(!pObject) {
 			return;
 		}
