@@ -140,7 +140,8 @@ namespace UnityEngine
 		internal static void ComponentAdded(Component c)
 		{
 			foreach (RequireComponent r in c.GetType().GetCustomAttributes(typeof(RequireComponent), true))
-				if (c.gameObject.GetComponent(r.m_Type0) == null) c.gameObject.AddComponent(r.m_Type0);
+				foreach (Type t in r.m_Types)
+					if (c.gameObject.GetComponent(t) == null) c.gameObject.AddComponent(t);
 			if (c is MonoBehaviour && sCloning == 0 && c.gameObject.activeInHierarchy) Awaken((MonoBehaviour)c);
 		}
 

@@ -42,6 +42,7 @@ namespace UnityEngine
 
 		public static void Destroy(Object obj) { Engine.Destroy(obj, 0f); }
 		public static void Destroy(Object obj, float t) { Engine.Destroy(obj, t); }
+		public static void DestroyObject(Object obj) { Engine.Destroy(obj, 0f); }
 		public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
 		public static void DontDestroyOnLoad(Object obj) { }
 
@@ -200,7 +201,12 @@ namespace UnityEngine
 
 	// Attributes: the engine reads none of them but RequireComponent, which AddComponent honours in Unity.
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-	public sealed class RequireComponent : Attribute { public Type m_Type0; public RequireComponent(Type type) { m_Type0 = type; } }
+	public sealed class RequireComponent : Attribute
+	{
+		public Type[] m_Types;
+		public RequireComponent(Type type) { m_Types = new[] { type }; }
+		public RequireComponent(Type type, Type type2) { m_Types = new[] { type, type2 }; }
+	}
 	public sealed class HideInInspector : Attribute { }
 	public sealed class SerializeField : Attribute { }
 	public sealed class ExecuteInEditMode : Attribute { }
