@@ -11,13 +11,26 @@ public abstract class LevelAssemblerRuleSetBase : MonoBehaviour {
 	/// <summary>
 	/// Integer grid cell, used for elevator endpoints as (column, floor).
 	/// </summary>
-	protected struct iVector2 {
+	public struct iVector2 {
 		public int x;
 		public int y;
 		
 		public iVector2(int newX, int newY) {
 			this.x = newX;
 			this.y = newY;
+		}
+		
+		public iVector2(iVector2 other) {
+			this.x = other.x;
+			this.y = other.y;
+		}
+		
+		/// <summary>
+		/// Rounds each axis, e.g. a maze cell's world position divided by 10 back to its cell.
+		/// </summary>
+		public iVector2(Vector3 position) {
+			this.x = Mathf.RoundToInt(position.x);
+			this.y = Mathf.RoundToInt(position.y);
 		}
 		
 		public override string ToString ()

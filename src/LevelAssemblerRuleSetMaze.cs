@@ -50,13 +50,13 @@ public class LevelAssemblerRuleSetMaze : LevelAssemblerRuleSetBase
 		}
 	}
 
-	private struct BranchInfo
+	public struct BranchInfo
 	{
 		public wingEntryCandidate entry;
 		public iVector2 terminus;
 	}
 
-	private struct wingEntryCandidate
+	public struct wingEntryCandidate
 	{
 		public iVector2 loc;
 		public List<MazeTile.eExitDirection> directions;

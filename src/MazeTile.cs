@@ -29,3 +29,25 @@ public class MazeTile : MonoBehaviour {
 	
 	}
 }
+
+public static class MazeTileExtensions {
+
+	/// <summary>
+	/// The grid step an exit leads to, e.g. Up is (0,1) and Left is (-1,0).
+	/// </summary>
+	public static LevelAssemblerRuleSetBase.iVector2 GetIntValue(this MazeTile.eExitDirection exit)
+	{
+		switch (exit)
+		{
+		case MazeTile.eExitDirection.Up:
+			return new LevelAssemblerRuleSetBase.iVector2(0, 1);
+		case MazeTile.eExitDirection.Down:
+			return new LevelAssemblerRuleSetBase.iVector2(0, -1);
+		case MazeTile.eExitDirection.Left:
+			return new LevelAssemblerRuleSetBase.iVector2(-1, 0);
+		case MazeTile.eExitDirection.Right:
+			return new LevelAssemblerRuleSetBase.iVector2(1, 0);
+		}
+		return new LevelAssemblerRuleSetBase.iVector2(0, 0);
+	}
+}

@@ -35,6 +35,13 @@ public static class NetworkedRandom {
 		return Mathf.Clamp(r, 0, Mathf.Abs(r));
 	}
 
+	/// <summary>
+	/// From min up to max-1, like Random.Range with ints; gives min before Initialize.
+	/// </summary>
+	public static int Range(int min, int max) {
+		return Next(max - min) + min;
+	}
+
 	public static void AddFloatToRandomHistory(float f) {
 		history.Add(f);
 	}
@@ -59,7 +66,7 @@ public static class NetworkedRandom {
 		return list;
 	}
 
-	public static T RandomFrom<T>(IList<T> list) {
+	public static T RandomFrom<T>(this IList<T> list) {
         if (list.Count == 0) {
             return default(T);
         }
