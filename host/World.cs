@@ -10,8 +10,9 @@ public static partial class Scene
 
 	static void BuildWorld()
 	{
-		// Layer matrix: ghosts (12) pass through everything but the ground they fly over.
-		int allies = LayerMask.NameToLayer("Allies"), enemies = LayerMask.NameToLayer("Enemies");
+		// Layer matrix (a project setting in Unity): players pass through each other.
+		int allies = LayerMask.NameToLayer("Allies");
+		Physics2D.IgnoreLayerCollision(allies, allies);
 
 		// Title screen dressing the NetworkManager looks up by name.
 		Make("splashAnchor");
@@ -79,6 +80,8 @@ public static partial class Scene
 			UICrafting crafting = panel.AddComponent<UICrafting>();
 			crafting.m_inputIndex = i;
 			crafting.m_elements = new List<GameObject>();
+			crafting.m_outerMaterial = new Material(Shader.Find("Sprites/Default"));
+			Sprite(panel, 4f, 6f);
 		}
 
 		// The level: assembler, quest manager and the spawner on the home floor.
@@ -114,6 +117,7 @@ public static partial class Scene
 		status.inactiveBodyTextSkinName = "inactiveBody";
 		Manager = managerObject.AddComponent<NetworkManager>();
 		Manager.spawner = spawner;
+		Manager.remoteCharacterList = new List<Character>();
 		Manager.playerPrefab = PlayerPrefab.Build();
 	}
 }

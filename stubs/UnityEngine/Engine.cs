@@ -293,18 +293,19 @@ namespace UnityEngine
 			{
 				foreach (Transform child in g.transform.m_children.ToArray()) DestroyNow(child.gameObject);
 				bool active = g.activeInHierarchy;
-				foreach (Component c in g.m_components.ToArray()) DestroyComponent(c, active);
+				foreach (Component c in g.m_components.ToArray()) DestroyComponent(c, active, false);
+				foreach (Component c in g.m_components.ToArray()) c.m_destroyed = true;
 				if (g.transform.parent != null) g.transform.parent.m_children.Remove(g.transform);
 				g.m_destroyed = true;
 				sObjects.Remove(g);
 				return;
 			}
 			Component comp = obj as Component;
-			if (comp != null) { DestroyComponent(comp, comp.gameObject.activeInHierarchy); comp.gameObject.m_components.Remove(comp); return; }
+			if (comp != null) { DestroyComponent(comp, comp.gameObject.activeInHierarchy, true); comp.gameObject.m_components.Remove(comp); return; }
 			obj.m_destroyed = true;
 		}
 
-		static void DestroyComponent(Component c, bool active)
+		static void DestroyComponent(Component c, bool active, bool markGone)
 		{
 			MonoBehaviour b = c as MonoBehaviour;
 			if (b != null && b.m_awoken)
@@ -314,7 +315,7 @@ namespace UnityEngine
 			}
 			if (b != null) { StopCoroutines(b, x => true); CancelInvoke(b, null); sStartPending.Remove(b); }
 			Physics2D.Forget(c);
-			c.m_destroyed = true;
+			if (markGone) c.m_destroyed = true;
 		}
 
 		// ---- invoke ----
