@@ -45,9 +45,11 @@ namespace UnityEngine
 		/// <summary>Raised for every exception a message or coroutine throws (Unity logs and goes on).</summary>
 		public static Action<Exception> ExceptionHandler = e => Debug.LogException(e);
 
-		/// <summary>Forgets the whole scene and resets time and input, as a fresh start of the player.</summary>
+		/// <summary>Unloads the whole scene (its objects are destroyed, as on loading a level) and resets
+		/// time and input, as a fresh start of the player.</summary>
 		public static void Reset()
 		{
+			foreach (GameObject g in sObjects.Where(x => x.transform != null && x.transform.parent == null).ToList()) DestroyNow(g);
 			sObjects = new List<GameObject>(); sStartPending = new List<MonoBehaviour>(); sCoroutines = new List<Coroutine>();
 			sInvokes = new List<Invocation>(); sDestroyQueue = new List<KeyValuePair<float, Object>>();
 			Time.Reset(); Input.Reset(); Physics2D.Reset(); GUI.Reset(); Random.InitState(Environment.TickCount);
