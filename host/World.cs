@@ -54,10 +54,14 @@ public static partial class Scene
 		cameraObject.transform.position = new Vector3(0f, 0f, -10f);
 		Camera camera = cameraObject.AddComponent<Camera>();
 		camera.orthographicSize = 8f;
-		cameraObject.AddComponent<Animator>();
+		// The teleport swirl's clip ends in the pop-in event.
+		cameraObject.AddComponent<Animator>().AddEvent(TrackingCamera.kTeleportTriggerKey, "EventPopInTeleportTarget", 1f);
 		TrackingCamera tracking = cameraObject.AddComponent<TrackingCamera>();
 		tracking.m_isMainCamera = true;
 		tracking.maxOffscreenTime = 5f;
+
+		// The new-quest notification.
+		Sprite(Make("QuestStatus", null, typeof(QuestStatus)), 2f, 1f).GetComponent<QuestStatus>().notificationDuration = 3f;
 
 		// UI managers.
 		WorldUIElementManager ui = Make("WorldUIElementManager").AddComponent<WorldUIElementManager>();
@@ -85,12 +89,13 @@ public static partial class Scene
 		}
 
 		// The level: assembler, quest manager and the spawner on the home floor.
+		// The home floor, left of the level's first chunk and level with its floor.
 		GameObject floor = Make("HomeFloor");
-		floor.transform.position = new Vector3(0f, -4f, 0f);
-		Box(floor, 40f, 1f);
-		Sprite(floor, 40f, 1f);
+		floor.transform.position = new Vector3(-11f, 1f, 0f);
+		Box(floor, 22f, 1f);
+		Sprite(floor, 22f, 1f);
 		GameObject spawner = Make("Spawner");
-		spawner.transform.position = new Vector3(0f, -2f, 0f);
+		spawner.transform.position = new Vector3(-11f, 3.5f, 0f);
 
 		LevelAssembler assembler = Make("LevelAssembler").AddComponent<LevelAssembler>();
 		GameObject questRoot = Make("QuestManager");
@@ -119,5 +124,6 @@ public static partial class Scene
 		Manager.spawner = spawner;
 		Manager.remoteCharacterList = new List<Character>();
 		Manager.playerPrefab = PlayerPrefab.Build();
+		LevelPrefabs.Build(assembler);
 	}
 }

@@ -27,11 +27,7 @@ public partial class LocalizableText {
 			if (lFileNode != null)
 			{
 				foreach(KeyValuePair<string, JSONNode> lKvp in lFileNode.AsObject) {
-					// ToString on a string node yields the quoted form, so the quotes are trimmed
-					// and doubled backslashes are collapsed afterwards.
-					sLocTable[pLang][lKvp.Key] = lKvp.Value.ToString().Trim(new char[] {'"'});
-
-					sLocTable[pLang][lKvp.Key] = sLocTable[pLang][lKvp.Key].Replace("\\\\", "\\");
+					sLocTable[pLang][lKvp.Key] = lKvp.Value;
 				}
 			}
 		}
@@ -49,8 +45,7 @@ public partial class LocalizableText {
                         Debug.Log("blah");
                     }
 
-					// The bundled path unescapes newlines and quotes and drops carriage returns,
-					// which the Personal-folder path does not do.
+					// The bundled path unescapes newlines and quotes and drops carriage returns.
 					sLocTable[pLang][lKvp.Key] = lKvp.Value.ToString().Trim(new char[] {'"'}).Replace("\\n", "\n").Replace("\\r", string.Empty).Replace("\\\"", "\"");
 				}
 			}

@@ -274,6 +274,9 @@ public class UIGameStatus : MonoBehaviour {
     }
     [RPC]
     public void QuestStarted(string newQuestName) {
+        foreach (QuestStatus status in FindObjectsOfType<QuestStatus>()) {
+            status.NotifyQuestStarted();
+        }
     }
     [RPC]
     public void QuestProgressed(int eventType, int newAmount, int remaining) {

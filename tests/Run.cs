@@ -1,6 +1,10 @@
 // Test helpers: a fresh start of the host's scene with HOME in a temporary folder, and input.
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -14,8 +18,30 @@ public static class Run
 		string home = Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(home);
 		Environment.SetEnvironmentVariable("HOME", home);
+		RestoreStatics();
 		Scene.Start();
 		return home;
+	}
+
+	static List<KeyValuePair<FieldInfo, object>> sStatics;
+
+	/// <summary>Each test is a fresh start of the game: the game's static fields get back the values
+	/// they had before the first test (collections as new copies).</summary>
+	static void RestoreStatics()
+	{
+		if (sStatics == null)
+		{
+			sStatics = typeof(QuestManager).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters)
+				.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				.Where(f => !f.IsLiteral && !f.IsInitOnly)
+				.Select(f => new KeyValuePair<FieldInfo, object>(f, f.GetValue(null))).ToList();
+		}
+		foreach (var pair in sStatics)
+		{
+			object value = pair.Value;
+			if (value is ICollection && !(value is Array)) value = Activator.CreateInstance(value.GetType(), value);
+			pair.Key.SetValue(null, value);
+		}
 	}
 
 	public static void Wait(float seconds) { Program.Run(seconds); }

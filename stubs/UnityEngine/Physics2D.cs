@@ -268,7 +268,19 @@ namespace UnityEngine
 			var statics = new Sweep(entries.Where(e => e.body == null).ToList());
 			List<Entry> kinematic = entries.Where(e => !e.trigger && e.body != null && e.body.isKinematic).ToList();
 			ILookup<Rigidbody2D, Entry> solids = entries.Where(e => e.body != null && !e.trigger).ToLookup(e => e.body);
-			foreach (var move in moves) Move(move.Key, move.Value, solids[move.Key].ToList(), statics, kinematic);
+			foreach (var move in moves)
+			{
+				// Long moves go in short steps, so a fast body can't pass through a thin floor.
+				Vector2 delta = move.Value;
+				int steps = Math.Max(1, (int)Math.Ceiling(Math.Max(Math.Abs(delta.x), Math.Abs(delta.y)) / kMaxStep));
+				for (int i = 0; i < steps; i++)
+				{
+					Vector2 before = move.Key.velocity;
+					Move(move.Key, delta / steps, solids[move.Key].ToList(), statics, kinematic);
+					if (move.Key.velocity.x == 0f && before.x != 0f) delta.x = 0f;
+					if (move.Key.velocity.y == 0f && before.y != 0f) delta.y = 0f;
+				}
+			}
 			// Only colliders under a body can have moved.
 			if (moves.Count > 0) foreach (Entry e in entries) if (e.body != null) e.s = e.c.GetShape();
 
@@ -337,6 +349,8 @@ namespace UnityEngine
 
 		/// <summary>Moves a dynamic body by delta, x then y, stopping at the walls it runs into; then
 		/// pushes it out of any wall it is still inside along the axis of least penetration.</summary>
+		const float kMaxStep = 0.25f;
+
 		static void Move(Rigidbody2D body, Vector2 delta, List<Entry> mine, Sweep statics, List<Entry> kinematic)
 		{
 			Vector2 shift = Vector2.zero, v = body.velocity;

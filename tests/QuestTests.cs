@@ -1,0 +1,45 @@
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+public class QuestTests
+{
+	// Job 3: after the title the buddy tells the hub's lines, A advances, A picks the first minor
+	// quest, which begins and queues its level.
+	[Fact]
+	public void BriefingChoiceBeginsTheChosenQuest()
+	{
+		Run.Start();
+		Run.JoinAndCloseTitle(1);
+		Run.Wait(5f);
+		Assert.Contains("Welcome to the base, buds!", GUI.LastPassTexts);
+		for (int i = 0; i < 3; i++) Run.Press("A_1");
+		Run.Wait(0.5f);
+		Assert.Contains("A: Clear the forest\n\nB: Smash the desert junk\n\n", GUI.LastPassTexts);
+		Run.Press("A_1");
+		Run.Wait(5f);
+		Assert.Equal("q_forest", QuestManager.staticReference.activeQuest.name);
+		Assert.True(LevelAssembler.staticReference.levelCreationQueued || Object.FindObjectOfType<LevelAssemblerRuleSetBase>() != null);
+	}
+
+	// Job 17: the bundled English text, then a file in the save folder wins, escapes and all;
+	// DoUpdate writes the table back there.
+	[Fact]
+	public void LocalizationFileInSaveFolderOverridesBundledText()
+	{
+		Run.Start();
+		LocalizableText.RefreshLoc(SystemLanguage.English);
+		Assert.Equal("Elite", LocalizableText.GetLocalizedText("enemy_eliteName"));
+		Assert.Contains("\n", LocalizableText.GetLocalizedText("q_hub_flavor"));
+
+		string file = LocalizableText.GetLocFilePath(SystemLanguage.English);
+		Directory.CreateDirectory(Path.GetDirectoryName(file));
+		File.WriteAllText(file, "{ \"enemy_eliteName\": \"Big\\nboss \\\"A\\\"\" }");
+		LocalizableText.RefreshLoc(SystemLanguage.English);
+		Assert.Equal("Big\nboss \"A\"", LocalizableText.GetLocalizedText("enemy_eliteName"));
+
+		LocalizableText.DoUpdate();
+		LocalizableText.RefreshLoc(SystemLanguage.English);
+		Assert.Equal("Big\nboss \"A\"", LocalizableText.GetLocalizedText("enemy_eliteName"));
+	}
+}
