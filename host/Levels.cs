@@ -81,13 +81,13 @@ public static class LevelPrefabs
 		SuccessBanner = Scene.Make("SuccessBanner", null, typeof(BoinkComponent));
 		SuccessBanner.GetComponent<BoinkComponent>().startBoinkedOut = true;
 		Scene.Sprite(SuccessBanner, 8f, 2f);
-		GameObject view = GameObject.Find("GameplayCamera");
+		GameObject view = Scene.Root("GameplayCamera");
 		if (view != null) SuccessBanner.transform.SetParent(view.transform, false);
 		SuccessBanner.transform.localPosition = new Vector3(0f, 4f, 10f);
 
 		// The quest manager's credits and banner; the quests that name their treasure or crate
 		// (QuestBuddyUI reads the first one's display name) get these.
-		GameObject questRoot = GameObject.Find("QuestManager");
+		GameObject questRoot = Scene.Root("QuestManager");
 		if (questRoot != null)
 		{
 			QuestManager quests = questRoot.GetComponent<QuestManager>();
@@ -101,7 +101,7 @@ public static class LevelPrefabs
 		}
 		else Debug.LogWarning("LevelPrefabs: no QuestManager yet, credits and banner not set");
 
-		GameObject managerObject = GameObject.Find("NetworkManager");
+		GameObject managerObject = Scene.Root("NetworkManager");
 		if (managerObject != null) managerObject.GetComponent<NetworkManager>().m_vendingPrefab = Vending;
 		else Debug.LogWarning("LevelPrefabs: no NetworkManager yet, set m_vendingPrefab = LevelPrefabs.Vending");
 	}

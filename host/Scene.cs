@@ -20,10 +20,23 @@ public static partial class Scene
 		Build();
 	}
 
+	// Scene objects are made under an inactive root and let go when the scene is built, so their
+	// fields are set before Awake, as a scene file would hold them.
+	static Transform sBuildRoot;
+	static readonly Dictionary<string, GameObject> sRoots = new Dictionary<string, GameObject>();
+
+	/// <summary>A top-level scene object made by Make, by name (GameObject.Find sees none while building).</summary>
+	public static GameObject Root(string name)
+	{
+		GameObject g;
+		return sRoots.TryGetValue(name, out g) ? g : null;
+	}
+
 	public static GameObject Make(string name, Transform parent = null, params Type[] components)
 	{
 		GameObject g = new GameObject(name);
-		if (parent != null) g.transform.SetParent(parent, false);
+		if (parent == null) sRoots[name] = g;
+		g.transform.SetParent(parent ?? sBuildRoot, false);
 		foreach (Type t in components) g.AddComponent(t);
 		return g;
 	}
@@ -65,8 +78,13 @@ public static partial class Scene
 		Input.joystickNames = new[] { "pad 1", "pad 2", "pad 3", "pad 4", "pad 5" };
 		Screen.width = 1280;
 		Screen.height = 720;
+		sRoots.Clear();
+		sBuildRoot = new GameObject("SceneBuild").transform;
+		sBuildRoot.gameObject.SetActive(false);
 		Prefabs = Make("Prefabs").transform;
 		Prefabs.gameObject.SetActive(false);
 		BuildWorld();
+		foreach (Transform t in sBuildRoot) t.SetParent(null, true);
+		UnityEngine.Object.DestroyImmediate(sBuildRoot.gameObject);
 	}
 }

@@ -77,6 +77,12 @@ public static partial class Scene
 			star.AddComponent<MenuStar>().m_playerIndex = i;
 		}
 
+		// Story or explore mode, flipped with Back while nobody is registered.
+		GameModeSelector modes = Make("GameModeSelector").AddComponent<GameModeSelector>();
+		modes.m_storyModeIndicator = Sprite(Make("StoryMode", modes.transform, typeof(BoinkComponent)), 2f, 1f);
+		modes.m_exploreModeIndicator = Sprite(Make("ExploreMode", modes.transform, typeof(BoinkComponent)), 2f, 1f);
+		modes.m_exploreModeIndicator.enabled = false;
+
 		// Crafting panels, one per pad.
 		for (int i = 1; i <= 5; i++)
 		{
@@ -125,5 +131,18 @@ public static partial class Scene
 		Manager.remoteCharacterList = new List<Character>();
 		Manager.playerPrefab = PlayerPrefab.Build();
 		LevelPrefabs.Build(assembler);
+		BuildArea();
 	}
+
+	/// <summary>Further scene parts, each written in a file of its own area.</summary>
+	static void BuildArea()
+	{
+		BuildInteractions();
+		BuildQuestOutcome();
+		BuildEffects();
+	}
+
+	static partial void BuildInteractions();
+	static partial void BuildQuestOutcome();
+	static partial void BuildEffects();
 }

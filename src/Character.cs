@@ -157,6 +157,15 @@ public class Character : MonoBehaviour, IDamagable, IFrobbable {
 
         //gather list of all sprite renderers that can get clothing on
         m_subspriteList = new List<SpriteRenderer>( GetComponentsInChildren<SpriteRenderer>(true) );
+
+		// The player's other scripts hear that it was created once they have all started.
+		Invoke("NotifyPlayerCreated", 0f);
+	}
+
+	void NotifyPlayerCreated() {
+		foreach (var playerCreatedDel in playerCreatedDelegates) {
+			playerCreatedDel();
+		}
 	}
 
 	void Update() {

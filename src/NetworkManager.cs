@@ -162,7 +162,7 @@ public class NetworkManager : MonoBehaviour {
             }
 
             foreach (Character c in list) {
-            	PurgeReferencesToAndDestroy(c.gameObject);
+            	PurgeReferencesToAndDestroy(c.transform.parent.gameObject);
             }
 		}
 
@@ -444,7 +444,7 @@ public class NetworkManager : MonoBehaviour {
 		// Removes the object from the first TrackingCamera found, then frees its input slot so
 		// that button can spawn again.
 		FindObjectOfType<TrackingCamera>().RemoveFromTrackedObjects(g.transform);
-		Character c = g.GetComponent<Character>();
+		Character c = g.GetComponentInChildren<Character>();
 		if (c) {
 			activeLocalPlayers.Remove(c.localPlayerIndex);
 			localCharacterList.Remove(c);

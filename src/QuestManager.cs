@@ -646,6 +646,10 @@ public class QuestManager : MonoBehaviour
         {
             queueWardrobeUnlock = true;
         }
+        if (q == FlagUnlockQuest || NetworkManager.staticManager.isDemo)
+        {
+            queueFlagUnlock = true;
+        }
     }
 
     /// <summary>
@@ -664,7 +668,7 @@ public class QuestManager : MonoBehaviour
             FrobVendor vendingMachine = FindObjectOfType<FrobVendor>();
             if (vendingMachine)
             {
-                vendingMachine.ShowAndEnable(false);
+                StartCoroutine(vendingMachine.ShowAndEnable(false));
             }
         }
 
@@ -673,7 +677,7 @@ public class QuestManager : MonoBehaviour
             FrobLootPreference flagPile = FindObjectOfType<FrobLootPreference>();
             if (flagPile)
             {
-                flagPile.ShowAndEnable(false);
+                StartCoroutine(flagPile.ShowAndEnable(false));
             }
         }
 
@@ -682,7 +686,7 @@ public class QuestManager : MonoBehaviour
             FrobWardrobe wardrobe = FindObjectOfType<FrobWardrobe>();
             if (wardrobe)
             {
-                wardrobe.ShowAndEnable(false);
+                StartCoroutine(wardrobe.ShowAndEnable(false));
             }
         }
 
