@@ -68,4 +68,30 @@ public class StartTests
 		Run.Wait(0.5f);
 		Assert.Empty(Scene.Manager.m_registeredPlayers);
 	}
+
+	// Job 2: Back with nobody registered flips story and explore mode.
+	[Fact]
+	public void BackFlipsTheGameModeWhileNobodyIsRegistered()
+	{
+		Run.Start();
+		Run.Wait(1f);
+		Run.Press("Back_1");
+		Assert.False(Scene.Manager.m_isStoryMode);
+		Run.Press("A_1");
+		Run.Press("A_1");
+		Run.Press("Back_1");
+		Assert.False(Scene.Manager.m_isStoryMode);
+	}
+
+	// Job 2: F12 removes the local players, whole.
+	[Fact]
+	public void F12RemovesTheLocalPlayers()
+	{
+		Run.Start();
+		Run.JoinAndCloseTitle(1);
+		Input.PressKey(KeyCode.F12);
+		Run.Wait(0.1f);
+		Assert.Empty(Scene.Manager.localCharacterList);
+		Assert.Null(GameObject.Find(Scene.Manager.playerPrefab.name + "(Clone)"));
+	}
 }
