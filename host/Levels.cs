@@ -63,6 +63,8 @@ public static class LevelPrefabs
 		}
 		assembler.exploreModePrefab = MazeRuleSet(new SetInfo { name = "Explore", extents = new Vector2(12, 8), interior = true, bg = dark }, "AdventureModeOrigin", true);
 		assembler.wordBalloonPrefab = WordBalloonPrefab();
+		// The loading chatter's conversations ship with the resources (src/Resources/conversations).
+		assembler.convoFilePath = System.IO.Path.Combine(Resources.Root, "conversations");
 		Credits = CreditsPrefab();
 
 		// The level music each rule set finds by its bgmTitle.
@@ -91,6 +93,9 @@ public static class LevelPrefabs
 		if (questRoot != null)
 		{
 			QuestManager quests = questRoot.GetComponent<QuestManager>();
+			// QUEST=name in the environment starts the campaign at that quest (e.g. q_final, the maze).
+			string start = Environment.GetEnvironmentVariable("QUEST");
+			if (start != null) quests.initialQuest = questRoot.transform.Find(start).GetComponent<Quest>();
 			quests.m_creditsPrefab = Credits;
 			quests.successBanner = SuccessBanner;
 			foreach (Quest q in questRoot.GetComponentsInChildren<Quest>(true))
@@ -104,6 +109,15 @@ public static class LevelPrefabs
 		GameObject managerObject = Scene.Root("NetworkManager");
 		if (managerObject != null) managerObject.GetComponent<NetworkManager>().m_vendingPrefab = Vending;
 		else Debug.LogWarning("LevelPrefabs: no NetworkManager yet, set m_vendingPrefab = LevelPrefabs.Vending");
+
+		// The debug seed of the inspector: SEED=n in the environment gives every level that seed.
+		string seed = Environment.GetEnvironmentVariable("SEED");
+		if (seed != null && managerObject != null)
+		{
+			NetworkManager manager = managerObject.GetComponent<NetworkManager>();
+			manager.DEBUG_seedOverrideActive = true;
+			manager.DEBUG_seedOverride = int.Parse(seed);
+		}
 	}
 
 	// ---- pickups and props ----

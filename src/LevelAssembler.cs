@@ -183,6 +183,26 @@ public class LevelAssembler : MonoBehaviour
 
     public void CreateTempLoadingChatter()
     {
+        if (loadConversations == null)
+        {
+            loadConversations = LoadingConvo.BuildConversationList(convoFilePath);
+        }
+
+        List<Character> speakers = new List<Character>(FindObjectsOfType<Character>());
+        if (loadConversations.Count == 0 || speakers.Count == 0 || !wordBalloonPrefab)
+        {
+            return;
+        }
+
+        // the chatter is local, so it draws from Random and leaves the level's seeded sequence alone
+        LoadingConvo convo = loadConversations[Random.Range(0, loadConversations.Count)];
+        convo.StartConvo(speakers);
+
+        GameObject speaker = convo.GetCurrentSpeaker().gameObject;
+        GameObject balloon = (GameObject)Instantiate(wordBalloonPrefab, speaker.transform.position + new Vector3(0, 3.0f, 0), Quaternion.identity);
+        tempWordBalloon = balloon.GetComponent<WordBalloon>();
+        tempWordBalloon.speaker = speaker;
+        tempWordBalloon.SetText(convo.GetCurrentLine());
     }
 
     #endregion level generation methods

@@ -143,6 +143,13 @@ public class LevelAssemblerRuleSetMaze : LevelAssemblerRuleSetBase
 			// values must be laid out so that ~Up equals Down and ~Left equals Right; plain
 			// ordinal values would produce an undefined direction.
 			requiredExits.Add((MazeTile.eExitDirection)~(int)thisNode.travelDirection);
+			// a cell queued from one neighbour may since have been pointed at by another placed tile
+			foreach (MazeTile.eExitDirection exit in exitVector.Keys)
+			{
+				Vector2 neighbour = thisNode.origin + exitVector[exit];
+				if (IsWithinBounds(neighbour, pBounds) && tileGrid[(int)neighbour.x, (int)neighbour.y] != null && !requiredExits.Contains(exit) && tileGrid[(int)neighbour.x, (int)neighbour.y].GetComponent<MazeTile>().exits.Contains((MazeTile.eExitDirection)~(int)exit))
+					requiredExits.Add(exit);
+			}
 
 			// Only the first tile of a branch started with pAddEntry uses initialTile, and that
 			// tile becomes m_parent, so every later tile of any branch is reparented under the
@@ -192,10 +199,9 @@ public class LevelAssemblerRuleSetMaze : LevelAssemblerRuleSetBase
 			{
 				Vector2 proposedLocation = thisNode.origin + exitVector[exit];
 
-				// Exit targets are indexed without a bounds check, so every tile exit chosen must
-				// stay inside tileGrid; GetOptionalExits and FindTile keep this because no tile
-				// with an out-of-bounds exit is accepted.
-				if (tileGrid[(int)proposedLocation.x, (int)proposedLocation.y] == null)
+				// An entry tile is placed without FindTile, so its exits may point out of bounds;
+				// those lead nowhere.
+				if (IsWithinBounds(proposedLocation, pBounds) && tileGrid[(int)proposedLocation.x, (int)proposedLocation.y] == null)
 				{
 					bool isUnique = true;
 
@@ -343,9 +349,9 @@ public class LevelAssemblerRuleSetMaze : LevelAssemblerRuleSetBase
 			frob.transform.GetProgenitor().parent = m_parent.transform;
 		}
 
-		// The whole level shifts by half a tile (-5,-5) after building, so grid cells are centred
-		// on multiples of 10 in world space.
-		m_parent.transform.position = new Vector3(-5, -5);
+		// The level shifts by levelOffset after building, e.g. half a tile (-5,-5) centres grid
+		// cells on multiples of 10 in world space.
+		m_parent.transform.position += levelOffset;
 
 	}
 

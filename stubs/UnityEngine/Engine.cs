@@ -430,7 +430,7 @@ namespace UnityEngine
 		static void Broadcast(string message)
 		{
 			foreach (MonoBehaviour b in LiveBehaviours())
-				if (b.m_enabled && !b.m_destroyed && b.gameObject.activeInHierarchy && (b.m_started || message == "OnGUI")) Call(b, message);
+				if (b.m_enabled && !b.m_destroyed && b.gameObject.activeInHierarchy && b.m_started) Call(b, message);
 		}
 
 		/// <summary>Runs one frame of the given length of game time.</summary>

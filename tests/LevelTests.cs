@@ -1,0 +1,135 @@
+// Jobs 4, 5 and 19: chunk levels, maze levels with wings and A*, and the loading chatter.
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+using iVector2 = LevelAssemblerRuleSetBase.iVector2;
+
+public class LevelTests
+{
+	/// <summary>Starts the game at the named quest with a fixed seed and waits for its level.</summary>
+	static void StartQuest(string quest, int seed, bool explore = false)
+	{
+		Run.Start();
+		Scene.Manager.DEBUG_seedOverrideActive = true;
+		Scene.Manager.DEBUG_seedOverride = seed;
+		QuestManager quests = Object.FindObjectOfType<QuestManager>();
+		quests.initialQuest = quests.transform.Find(quest).GetComponent<Quest>();
+		if (explore) { Run.Wait(1f); Run.Press("Back_1"); }
+		Run.JoinAndCloseTitle(1);
+		for (int i = 0; i < 4; i++) { Run.Wait(1f); Run.Press("A_1"); }
+	}
+
+	static string Layout(string name)
+	{
+		return string.Join("\n", Object.FindObjectsOfType<GameObject>().Where(g => g.name.Contains(name))
+			.Select(g => g.name + g.transform.position));
+	}
+
+	static iVector2 Cell(Component c) { return new iVector2(c.transform.position / 10); }
+
+	// Job 4: the forest quest's chunks fill the 5 x 4 grid row by row, elevators come in joined
+	// pairs, and the same seed gives the same chunks and elevators.
+	[Fact]
+	public void SameSeedGivesSameChunkLevel()
+	{
+		string first = null;
+		for (int run = 0; run < 2; run++)
+		{
+			StartQuest("q_forest", 42);
+			Run.Wait(6f);
+			Assert.Equal(LevelAssembler.eAssemblerState.AssemblyComplete, LevelAssembler.GetRuleSetState());
+			LevelChunk[] chunks = Object.FindObjectsOfType<LevelChunk>();
+			Assert.Equal(20, chunks.Select(c => c.transform.position).Distinct().Count());
+			Elevator[] elevators = Object.FindObjectsOfType<Elevator>();
+			Assert.NotEmpty(elevators);
+			string layout = Layout("Chunk") + Layout("Elevator");
+			if (first != null) Assert.Equal(first, layout);
+			first = layout;
+		}
+	}
+
+	// Job 19: while the level assembles a word balloon shows a line of a shipped conversation;
+	// it closes once the level is complete.
+	[Fact]
+	public void LoadingChatterShowsWhileAssembling()
+	{
+		Run.Start();
+		Run.JoinAndCloseTitle(1);
+		string[] lines = System.IO.Directory.GetFiles(System.IO.Path.Combine(Resources.Root, "conversations"))
+			.SelectMany(System.IO.File.ReadAllLines).ToArray();
+		bool shown = false;
+		for (int i = 0; i < 1200 && !shown; i++)
+		{
+			if (i % 60 == 0) Run.Press("A_1");
+			Run.Wait(1f / 60f);
+			shown = Object.FindObjectOfType<WordBalloon>() != null && GUI.LastPassTexts.Any(t => lines.Contains(t));
+		}
+		Assert.True(shown);
+		Run.Wait(8f);
+		Assert.Equal(LevelAssembler.eAssemblerState.AssemblyComplete, LevelAssembler.GetRuleSetState());
+		Assert.Null(Object.FindObjectOfType<WordBalloon>());
+	}
+
+	static Dictionary<iVector2, MazeTile> Maze()
+	{
+		Dictionary<iVector2, MazeTile> cells = new Dictionary<iVector2, MazeTile>();
+		foreach (MazeTile t in Object.FindObjectsOfType<MazeTile>()) cells[Cell(t)] = t;
+		return cells;
+	}
+
+	// Job 5 and the mended queued-cell fault: the final quest's cave maze, seed 5, has every
+	// exit meet a tile that opens back (a cell queued from one side once lost the other side's
+	// exit), and every tile is reached from the entry.
+	[Fact]
+	public void MazeTilesAreConnectedWithMatchingExits()
+	{
+		StartQuest("q_final", 5);
+		Run.Wait(8f);
+		Dictionary<iVector2, MazeTile> cells = Maze();
+		List<iVector2> reached = new List<iVector2> { new iVector2(3, 4) };
+		for (int i = 0; i < reached.Count; i++)
+			foreach (MazeTile.eExitDirection exit in cells[reached[i]].exits)
+			{
+				iVector2 next = new iVector2(reached[i].x + exit.GetIntValue().x, reached[i].y + exit.GetIntValue().y);
+				if (exit == MazeTile.eExitDirection.Up && reached[i].y == 4) continue;	// the way in from above
+				Assert.True(cells.ContainsKey(next), cells[reached[i]].name + " leads nowhere");
+				Assert.Contains((MazeTile.eExitDirection)~(int)exit, cells[next].exits);
+				if (!reached.Contains(next)) reached.Add(next);
+			}
+		Assert.Equal(cells.Count, reached.Count);
+	}
+
+	// Job 5 adventure and the mended faults: every wing holds its key after the level settles
+	// (the level offset once moved keys to (-5,-5) from the last wing's root), and seed 7 builds
+	// without the wing root's out-of-bounds exit throwing.
+	[Fact]
+	public void ExploreWingsHoldTheirKeys()
+	{
+		StartQuest("q_hub", 7, true);
+		Run.Wait(10f);
+		LockAndKeyData[] keys = Object.FindObjectsOfType<LockAndKeyData>();
+		Assert.Equal(4, keys.Length);
+		foreach (LockAndKeyData key in keys)
+		{
+			MazeTile tile = Object.FindObjectsOfType<MazeTile>().First(t => t.transform.parent != null && Cell(t).Equals(new iVector2((key.transform.position - new Vector3(5, 5, 0)) / 10)));
+			Assert.NotNull(tile.transform.parent.GetComponent<WingRoot>());
+		}
+	}
+
+	// Job 5: A* walks a built maze from the entry to a far cell through open exits.
+	[Fact]
+	public void AStarFindsPathThroughBuiltMaze()
+	{
+		StartQuest("q_final", 3);
+		Run.Wait(8f);
+		LevelAssemblerRuleSetMaze maze = Object.FindObjectOfType<LevelAssemblerRuleSetMaze>();
+		MethodInfo getPath = typeof(LevelAssemblerRuleSetMaze).GetMethod("GetPath", BindingFlags.NonPublic | BindingFlags.Instance);
+		List<iVector2> path = (List<iVector2>)getPath.Invoke(maze, new object[] { new iVector2(3, 4), new iVector2(1, 0), new List<iVector2>() });
+		Dictionary<iVector2, MazeTile> cells = Maze();
+		Assert.Equal(new iVector2(1, 0), path[path.Count - 1]);
+		for (int i = 1; i < path.Count; i++)
+			Assert.Contains(cells[path[i - 1]].exits, e => path[i - 1].x + e.GetIntValue().x == path[i].x && path[i - 1].y + e.GetIntValue().y == path[i].y);
+	}
+}
