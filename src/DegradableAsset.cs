@@ -16,10 +16,7 @@ public class DegradableAsset : MonoBehaviour {
         AdaptiveDegradationManager.RegisterDegradableAsset(this);
     }
 
-    /// <summary>
-    /// Unity calls no message named Destroyed, so this runs only if something calls it explicitly.
-    /// </summary>
-    private void Destroyed()
+    private void OnDestroy()
     {
         AdaptiveDegradationManager.UnregisterDegradableAsset(this);
     }

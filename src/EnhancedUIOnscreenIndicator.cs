@@ -38,7 +38,7 @@ public class EnhancedUIOnscreenIndicator : MonoBehaviour {
 		transform.position = pseudoParent.transform.position;
 
 
-		if (localCamera && !localCamera.isOnScreen(sr.sprite.bounds))
+		if (localCamera && !localCamera.isOnScreen(new Bounds(transform.position, sr.sprite.bounds.size)))
 		{
 			ClampPositionToScreen();
 		}

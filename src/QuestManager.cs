@@ -68,8 +68,8 @@ public class QuestManager : MonoBehaviour
         staticReference = this;
 
         // Starts at 1 because it multiplies the challenge level; with 0, every quest's difficulty
-        // would come out as 0.
-        cachedNGPlusStatus = 1;
+        // would come out as 0. Each finished run (the save's ng+) adds one.
+        cachedNGPlusStatus = 1 + SaveGame.sInstance.m_saveData[SaveGame.kNgPlusKey].AsInt;
 
         BuildHierarchy();
 
@@ -418,6 +418,8 @@ public class QuestManager : MonoBehaviour
                 }
             }
         }
+        // A failed quest is no longer active, so the buddy begins it again.
+        if (!pIsQuestSuccess) activeQuest = null;
         QuestBuddyUI.NewQuestBegun(nextQuest, true);
     }
 
@@ -450,6 +452,19 @@ public class QuestManager : MonoBehaviour
 
     public void DebugForceCompleteActiveQuest()
     {
+        if (activeQuestProgress == null)
+        {
+            return;
+        }
+
+        // send every remaining required event, as if it had happened, until the quest completes
+        foreach (eQuestEvent e in new List<eQuestEvent>(activeQuestProgress.Keys))
+        {
+            while (activeQuestProgress.ContainsKey(e))
+            {
+                HandleQuestEvent(e);
+            }
+        }
     }
 
     public void BeginQuest(Quest newQuest)

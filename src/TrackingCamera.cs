@@ -129,6 +129,12 @@ public class TrackingCamera : MonoBehaviour {
                 bool isOnscreen = isOnScreen(character.transform.position, new Vector2(virtualWidth / 10f, virtualHeight / 6f));
                 if (!isOnscreen) {
                     lCharsOffscreen += 1;
+                    // A character left off screen for maxOffscreenTime is brought back.
+                    if (character.offscreenTimeRemaining == Mathf.NegativeInfinity) {
+                        character.BeginOffscreenCountdown(maxOffscreenTime);
+                    }
+                } else {
+                    character.HaltOffscreenCountdown();
                 }
             }
 
@@ -145,6 +151,8 @@ public class TrackingCamera : MonoBehaviour {
                     sScreenSplitHysteresisTimer = 0f;
                     ToggleSplitscreen();
                 }
+            } else {
+                sScreenSplitHysteresisTimer = 0f;
             }
         }
     }
@@ -232,13 +240,11 @@ public class TrackingCamera : MonoBehaviour {
             return false;
         }
 
-        // Padding moves the upper bounds outward, but the lower bounds inward. The accepted window
-        // is shifted, not shrunk.
-        if (screenPos.x > Screen.width + padding.x) {
+        if (screenPos.x > Screen.width - padding.x) {
             return false;
         }
 
-        if (screenPos.y > Screen.height + padding.y) {
+        if (screenPos.y > Screen.height - padding.y) {
             return false;
         }
 
@@ -265,7 +271,7 @@ public class TrackingCamera : MonoBehaviour {
         List<GameObject> exclusionList = new List<GameObject>();
         foreach (var character in trackedCharacters) {
             if (character.isGhost) {
-                exclusionList.Add( character.gameObject );
+                exclusionList.Add( character.transform.parent.gameObject );
             }
         }
 

@@ -459,8 +459,8 @@ public class UIQuestSelector : MonoBehaviour
 
         // just build a local player quest data from the save GA
         PlayerQuestData playerQuestData = new PlayerQuestData(0, 0);
-        foreach (string questName in SaveGame.sInstance.m_saveData["Quests"].AsArray) {
-            playerQuestData.completedQuests.Add(questName);
+        foreach (KeyValuePair<string, SimpleJSON.JSONNode> quest in SaveGame.sInstance.m_saveData[SaveGame.kCompletedQuestKey].AsObject) {
+            playerQuestData.completedQuests.Add(quest.Key);
         }
         questData.Add(playerQuestData);
 

@@ -1,0 +1,75 @@
+using UnityEngine;
+using Xunit;
+
+public class OutcomeTests
+{
+	static QuestManager Quests { get { return QuestManager.staticReference; } }
+	static SimpleJSON.JSONNode Save { get { return SaveGame.sInstance.m_saveData; } }
+
+	// From the title to the forest level (the hub's first option).
+	static void StartForest()
+	{
+		Run.Start();
+		Run.JoinAndCloseTitle(1);
+		Run.Wait(5f);
+		for (int i = 0; i < 4; i++) Run.Press("A_1");
+		Run.Wait(7f);
+	}
+
+	// Job 13: the forest's kills complete it: the save records it and the hub offers the other
+	// quest; the desert (Backspace) completes the hub, so the save names the cave as the next
+	// quest; a wipe in the cave fails it and the cave is begun again.
+	[Fact]
+	public void EventsCompleteQuestsAndAWipeFailsOne()
+	{
+		StartForest();
+		Assert.Equal("q_forest", Quests.activeQuest.name);
+		for (int i = 0; i < 3; i++) QuestManager.BroadcastQuestEvent(QuestManager.eQuestEvent.EnemyKilled);
+		Run.Wait(12f);
+		Assert.True(QuestManager.IsQuestComplete("q_forest"));
+		Run.Press("A_1");
+		Run.Wait(0.5f);
+		Assert.Contains("B: Smash the desert junk", string.Join("", GUI.LastPassTexts));
+
+		Run.Press("A_1");	// the only option left, in the first slot
+		Run.Wait(7f);
+		Assert.Equal("q_desert", Quests.activeQuest.name);
+		Input.PressKey(KeyCode.Backspace);
+		Run.Wait(12f);
+		Assert.True(QuestManager.IsQuestComplete("q_desert"));
+		Assert.Equal("q_cave", (string)Save["currentQuest"]);
+		Assert.Equal("q_cave", Quests.activeQuest.name);
+
+		foreach (Character c in NetworkManager.staticManager.localCharacterList) c.Killed(c.gameObject);
+		Run.Wait(25f);
+		Assert.False(QuestManager.IsQuestComplete("q_cave"));
+		Assert.Equal("q_cave", Quests.activeQuest.name);
+		Assert.True(LevelAssembler.staticReference.levelCreationQueued || Object.FindObjectOfType<LevelAssemblerRuleSetBase>().state != LevelAssembler.eAssemblerState.DestructionComplete);
+	}
+
+	// Job 13: the final quest ends in the credits: the save keeps only ng+, A reloads the title,
+	// and the next run reads ng+ (its quests are harder).
+	[Fact]
+	public void FinalQuestRollsCreditsAndSetsNgPlus()
+	{
+		Run.Start();
+		Run.Wait(0.1f);
+		Save["currentQuest"] = "q_final";
+		Save["completedQuests"]["q_cave"] = "true";
+		SaveGame.DoSave();
+		Application.LoadLevel("gunbuds_base_noship");
+		Run.JoinAndCloseTitle(1);
+		Run.Wait(8f);
+		Assert.Equal("q_final", Quests.activeQuest.name);
+		Input.PressKey(KeyCode.Backspace);
+		Run.Wait(15f);
+		Assert.Equal("1", (string)Save[SaveGame.kNgPlusKey]);
+		Assert.Null((string)Save["currentQuest"]);
+		Assert.Equal(0, Save["completedQuests"].Count);
+		Assert.Equal("niceEnding", GameObject.Find("ContextMusic").GetComponent<AudioSource>().clip.name);
+
+		for (int i = 0; i < 3 && GameObject.Find("Credits(Clone)") != null; i++) { Run.Press("A_1"); Run.Wait(1f); }
+		Assert.Null(GameObject.Find("Credits(Clone)"));
+		Assert.Equal(2, Quests.cachedNGPlusStatus);
+	}
+}
