@@ -241,6 +241,7 @@ public static class LevelPrefabs
 		d.challengeLevelScalar = 0.5f;
 		d.lootCount = lootCount;
 		g.GetComponent<LootPinataComponent>().lootPrefab = Loot;
+		g.GetComponent<DamageFlash>().recursiveFadeExceptions = new List<GameObject>();
 		Enemy e = g.GetComponent<Enemy>();
 		e.timeBetweenThoughts = 0.3f;
 		e.maxVelocity = 2.5f;

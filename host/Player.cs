@@ -28,10 +28,11 @@ public static class PlayerPrefab
 		// The sprites; CamoflaugeComponent on those the camo recolours. FindChild paths
 		// "newTorso/LegNear", "newTorso/ArmNear/gun"... are Character's ghost toggles.
 		GameObject torso = Part("newTorso", body, 0f, 0.2f, 0.8f, 0.9f, true);
-		GameObject armNear = Part("ArmNear", torso, 0.1f, 0.05f, 0.5f, 0.15f, true);
+		// The gun at the body's centre height: level shots hit an enemy (1.2 high) on the same floor.
+		GameObject armNear = Part("ArmNear", torso, 0.1f, -0.2f, 0.5f, 0.15f, true);
 		GameObject gun = Part("gun", armNear, 0.45f, 0f, 0.5f, 0.2f, false); // bullets start here
 		Part("muzzleFlash", gun, 0.35f, 0f, 0.3f, 0.3f, false); // Gun: gunSprite's first child
-		Part("ArmFar", torso, -0.1f, 0.05f, 0.5f, 0.15f, true);
+		Part("ArmFar", torso, -0.1f, -0.2f, 0.5f, 0.15f, true);
 		Part("LegNear", torso, 0.15f, -0.75f, 0.25f, 0.6f, true);
 		Part("LegFar", torso, -0.15f, -0.75f, 0.25f, 0.6f, true);
 		Part("GhostBottom", torso, 0f, -0.75f, 0.8f, 0.6f, true).GetComponent<SpriteRenderer>().enabled = false;
@@ -148,6 +149,11 @@ public static class PlayerPrefab
 		character.offscreenCountdown = countdown.GetComponent<OffscreenCountdown>();
 
 		SetLayer(root.transform, LayerMask.NameToLayer("Allies")); // Killed/Respawn move "_root" to 12 and back to 8
+
+		// Not part of the prefab: the scene's gunbuck total (the save's "gunbucks"), shown while a
+		// level is played (QuestBuddyUI boinks it in and out).
+		GameObject gunbucks = Scene.Make("GunbuckCounter", null, typeof(BoinkComponent), typeof(SimpleUiText), typeof(GunbuckCounterTextSource));
+		gunbucks.GetComponent<SimpleUiText>().m_rect = new Rect(20, 20, 300, 40);
 		return root;
 	}
 

@@ -601,12 +601,12 @@ public class CharacterMovement : MonoBehaviour {
 
 	public void ClearElevatorStatus()
 	{
-		_isElevatorPassenger = false;
 		if (owner.transitElevator)
 		{
 			owner.transitElevator.Exit(owner);
 			OffboardElevator();
 		}
+		_isElevatorPassenger = false;
 		owner.SetTouchedElevator(null);
 	}
 }

@@ -62,9 +62,9 @@ public class DamageTrigger : MonoBehaviour
 
         if (boxCollider)
         {
-            // The full scaled size is added to and subtracted from the centre, so the test area is
-            // twice the collider's width and height.
-            Vector2 p1 = boxCollider.size;
+            // Half the scaled size is added to and subtracted from the centre, so the test area is
+            // the collider's own width and height.
+            Vector2 p1 = boxCollider.size * 0.5f;
             p1.x *= Mathf.Abs(transform.localScale.x);
             p1.y *= Mathf.Abs(transform.localScale.y);
 

@@ -58,7 +58,7 @@ public class Enemy : MonoBehaviour,IDamagable {
 			attackRange += attackRange * damageableComponent.challengeLevelScalar / 2f;
 
 			if (shieldMaterial != null) {
-				if (UnityEngine.Random.value < 1f + eliteShieldChance) {
+				if (UnityEngine.Random.value < eliteShieldChance) {
 					AffixShield();
 				}
 			}

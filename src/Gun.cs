@@ -284,22 +284,22 @@ public class Gun : MonoBehaviour
         BurstSuccessfullyFired();
 
         //batch up the shots
-        Dictionary<int, int> angleQueue = new Dictionary<int, int>(); //key = angle, value = shots at that angle
+        Dictionary<float, int> angleQueue = new Dictionary<float, int>(); //key = angle, value = shots at that angle
         for (int i = 0; i < properties.burstSize; i++)
         {
 			// Random offset in radians, spread evenly over plus or minus half of spreadAngle.
 			float coneAngle =  (UnityEngine.Random.value - .5f) * properties.spreadAngle * Mathf.Deg2Rad;
-            if (angleQueue.ContainsKey((int)coneAngle))
+            if (angleQueue.ContainsKey(coneAngle))
             {
-                angleQueue[(int)coneAngle]++;
+                angleQueue[coneAngle]++;
             }
             else
             {
-                angleQueue.Add((int)coneAngle, 1);
+                angleQueue.Add(coneAngle, 1);
             }
         }
 
-        foreach (KeyValuePair<int, int> fireCommand in angleQueue)
+        foreach (KeyValuePair<float, int> fireCommand in angleQueue)
         {
             FireBullet(gunSprite.transform.position, raycastTargetingLayers, fireCommand.Key, fireCommand.Value);
         }

@@ -127,8 +127,9 @@ public class WallCrawlerEnemy : Enemy {
 		CreateProbe(transform.position, -transform.up, 10, ProbeInfo.eTurnDirection.None);
 		Vector2 frontalProbeDir = (Vector2)(m_isWalkDirectionLeft ? -transform.right : transform.right);
 		ProbeInfo.eTurnDirection frontalTurn = (ProbeInfo.eTurnDirection)(m_isWalkDirectionLeft ? ProbeInfo.eTurnDirection.Clockwise : ProbeInfo.eTurnDirection.CounterClockwise);
-		// The frontal probe is half-length and turns the crawler up onto a wall ahead.
-		CreateProbe(transform.position, frontalProbeDir, 10, frontalTurn, m_probeLength/2);
+		// The frontal probe is half-length, outranks the floor and turns the crawler up onto a wall
+		// ahead.
+		CreateProbe(transform.position, frontalProbeDir, 20, frontalTurn, m_probeLength/2);
 		// The corner probe starts ahead and below, points back, and uses the opposite turn to wrap
 		// round an outer edge.
 		CreateProbe((Vector2)transform.position + frontalProbeDir * m_probeLength/2 + (Vector2)(-transform.up * m_probeLength/2), -frontalProbeDir, 2, (ProbeInfo.eTurnDirection)(~(int)frontalTurn));
@@ -180,7 +181,6 @@ public class WallCrawlerEnemy : Enemy {
 		body.velocity = new Vector2(scalar, 2)*m_deathKickScalar;
 		body.angularVelocity = m_deathKickScalar*45*-scalar;
 		m_hasPendingStep = false;
-		loot.Payout();
 		
 		body.gravityScale = 1;
 		ColorFadeChildren fader = GetComponent<ColorFadeChildren>();

@@ -41,6 +41,21 @@ public class ElevatorTests
 		Assert.True(c.rootRigidbody2D.position.y > top.transform.position.y - 3f);
 	}
 
+	// RespawnAll during a ride clears the rider's elevator: off the car and no longer kinematic.
+	[Fact]
+	public void RespawnAllTakesARiderOffTheElevator()
+	{
+		Character c = StartForestLevel();
+		Elevator bottom = Object.FindObjectsOfType<Elevator>().OrderBy(e => e.transform.position.y).First();
+		c.rootRigidbody2D.position = (Vector2)bottom.transform.position + new Vector2(0f, -1f);
+		Run.Wait(1f);
+		Run.Press("Y_1");
+		Run.Wait(1f);
+		NetworkManager.staticManager.RespawnAll();
+		Assert.Null(c.transitElevator);
+		Assert.False(c.rootRigidbody2D.isKinematic);
+	}
+
 	// Job 15: a held key of the block's type opens it when the holder shoots it; a wrong key
 	// only shows the hint.
 	[Fact]
