@@ -346,7 +346,7 @@ public static class LevelPrefabs
 		// The credits roll; QuestManager.ShowCredits triggers its animator.
 		GameObject g = Scene.Prefab("Credits", typeof(Animator));
 		GameObject text = Scene.Make("CreditsText", g.transform, typeof(TextMesh));
-		text.GetComponent<TextMesh>().text = "GunBuds - thanks for playing";
+		text.GetComponent<TextMesh>().text = "Thanks for playing";
 		return g;
 	}
 

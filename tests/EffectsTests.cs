@@ -69,7 +69,7 @@ public class EffectsTests
 		Run.Wait(0.1f);
 		SaveGame.sInstance.m_saveData["currentQuest"] = "q_final";
 		SaveGame.DoSave();
-		Application.LoadLevel("gunbuds_base_noship");
+		Application.LoadLevel(0);
 		Run.Wait(0.5f);
 		AudioSource music = GameObject.Find("ContextMusic").GetComponent<AudioSource>();
 		AudioSource level = GameObject.Find("CaveMazeMusic").GetComponent<AudioSource>();

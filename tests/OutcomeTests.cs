@@ -57,7 +57,7 @@ public class OutcomeTests
 		Save["currentQuest"] = "q_final";
 		Save["completedQuests"]["q_cave"] = "true";
 		SaveGame.DoSave();
-		Application.LoadLevel("gunbuds_base_noship");
+		Application.LoadLevel(0);
 		Run.JoinAndCloseTitle(1);
 		Run.Wait(8f);
 		Assert.Equal("q_final", Quests.activeQuest.name);
