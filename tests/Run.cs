@@ -20,6 +20,8 @@ public static class Run
 		Environment.SetEnvironmentVariable("HOME", home);
 		RestoreStatics();
 		Scene.Start();
+		// Every run of a test plays the same: the engine's random numbers (and so the level seeds) are fixed.
+		UnityEngine.Random.InitState(1);
 		return home;
 	}
 
