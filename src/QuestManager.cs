@@ -263,10 +263,10 @@ public class QuestManager : MonoBehaviour
         activeQuestProgress[e]--;
 
         QuestProgressTextSource progressSource = FindObjectOfType<QuestProgressTextSource>();
-        if(progressSource)
+        if(progressSource && e == activeQuest.requiredEvents[0])
         {
-            // Always reads the first required quantity, so the completed amount shown is right
-            // only for single-event quests. Example: qty 10, remaining 7, shows 3.
+            // The progress line follows the first required event (QuestBuddyUI inits it with that
+            // one). Example: qty 10, remaining 7, shows 3.
             progressSource.UpdateCompletedAmount(activeQuest.requiredEventsQty[0] - activeQuestProgress[e]);
         }
 

@@ -33,8 +33,8 @@ public class QuestRecapPanel : MonoBehaviour
 
     void Update()
     {
-        // Holding Back flips the state every frame it is held, so the panel flickers while held.
-        if (Utility.IsAnyoneHolding("Back") > 0)
+        // Each press of Back flips the state.
+        if (Utility.IsAnyonePressing("Back") > 0)
         {
             SetVisible(isHidden);
         }
