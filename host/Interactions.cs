@@ -7,6 +7,8 @@ public static partial class Scene
 {
 	static partial void BuildInteractions()
 	{
+		// DEMO=1 in the environment: the scene's demo setting, whose own path unlocks every machine.
+		if (System.Environment.GetEnvironmentVariable("DEMO") == "1") Manager.isDemo = true;
 
 		// The home floor spans x -22..0 with its top at y 1.5; players spawn around x -11.
 		// A wall at the floor's left end, so nobody walks off it.
