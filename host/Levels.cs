@@ -542,9 +542,13 @@ public static class LevelPrefabs
 			Solid("Step", t, 2.15f, 7.65f, 2.3f, 0.5f, ground);
 		}
 
-		Spawn("RegularSpawnA", t, 2f, kTileFloorTop + 1f, VariableContent.eContentCategory.NonEliteEnemySpawn, Walker, 0.4f);
-		Spawn("RegularSpawnB", t, 8f, kTileFloorTop + 3f, VariableContent.eContentCategory.NonEliteEnemySpawn, Flyer, 0.3f);
-		Spawn("EliteSpawn", t, 8f, kTileFloorTop + 2f, VariableContent.eContentCategory.EliteEnemySpawn, Elite, 0.15f);
+		// No enemies in the entry tile (and the wing roots copied from it): players drop in there.
+		if (!name.EndsWith("Entry"))
+		{
+			Spawn("RegularSpawnA", t, 2f, kTileFloorTop + 1f, VariableContent.eContentCategory.NonEliteEnemySpawn, Walker, 0.4f);
+			Spawn("RegularSpawnB", t, 8f, kTileFloorTop + 3f, VariableContent.eContentCategory.NonEliteEnemySpawn, Flyer, 0.3f);
+			Spawn("EliteSpawn", t, 8f, kTileFloorTop + 2f, VariableContent.eContentCategory.EliteEnemySpawn, Elite, 0.15f);
+		}
 		Spawn("TreasureSpawn", t, 5f, kTileFloorTop + 4f, VariableContent.eContentCategory.RidiculousTreasure, Treasure, 0.2f);
 
 		if (wingRoot)

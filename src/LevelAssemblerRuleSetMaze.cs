@@ -111,6 +111,9 @@ public class LevelAssemblerRuleSetMaze : LevelAssemblerRuleSetBase
 		// don't worry bout it
 		float startTime = Time.time;
 
+		// the branch's first tile, parent of its later tiles
+		GameObject branchRoot = m_parent;
+
 		// database for tracking free nodes
 		List<MazeNode> options = new List<MazeNode>();
 		options.Add(MazeNode.Create(new Vector2(pStartLocation.x,pStartLocation.y), pStartEntrance));
@@ -151,9 +154,9 @@ public class LevelAssemblerRuleSetMaze : LevelAssemblerRuleSetBase
 					requiredExits.Add(exit);
 			}
 
-			// Only the first tile of a branch started with pAddEntry uses initialTile, and that
-			// tile becomes m_parent, so every later tile of any branch is reparented under the
-			// most recent entry tile.
+			// Only the first tile of a branch started with pAddEntry uses initialTile; the branch's
+			// later tiles go under it, and a wing's first tile goes under m_parent, the level's
+			// first tile, so m_parent stays the parent of every tile.
 			bool isEntryTile = pAddEntry && tilesAdded == 0;
 			GameObject maybeTile = null;
 			uint runawayTracker = 1000;
@@ -171,9 +174,13 @@ public class LevelAssemblerRuleSetMaze : LevelAssemblerRuleSetBase
 			GameObject tileObject = NetworkManager.InstansiateAsTransient(maybeTile, thisNode.origin * 10f, Quaternion.identity) as GameObject;
 
 			if (!isEntryTile)
+				tileObject.transform.parent = branchRoot.transform;
+			else if (m_parent != null)
 				tileObject.transform.parent = m_parent.transform;
 			else
 				m_parent = tileObject;
+			if (isEntryTile)
+				branchRoot = tileObject;
 
 			tileObject.name += "_wing_" + thisNode.origin;
 
@@ -181,8 +188,14 @@ public class LevelAssemblerRuleSetMaze : LevelAssemblerRuleSetBase
 
 			try
 			{
-				// add tile to 2d array for easy touch/emptiness checks
-				tileGrid[(int)thisNode.origin.x, (int)thisNode.origin.y] = tileObject;
+				// add tile to 2d array for easy touch/emptiness checks; a wing's first tile takes
+				// the place of the main path tile that the wing's entry leads into (a wing root
+				// already there, the level's first tile or an earlier wing's, stays)
+				GameObject placedTile = tileGrid[(int)thisNode.origin.x, (int)thisNode.origin.y];
+				if (placedTile != null && placedTile.GetComponent<WingRoot>() == null)
+					ReplaceGridTile(new iVector2(thisNode.origin), tileObject);
+				else
+					tileGrid[(int)thisNode.origin.x, (int)thisNode.origin.y] = tileObject;
 			}
 			catch (Exception)
 			{
@@ -349,9 +362,9 @@ public class LevelAssemblerRuleSetMaze : LevelAssemblerRuleSetBase
 			frob.transform.GetProgenitor().parent = m_parent.transform;
 		}
 
-		// The level shifts by levelOffset after building, e.g. half a tile (-5,-5) centres grid
-		// cells on multiples of 10 in world space.
-		m_parent.transform.position += levelOffset;
+		// The whole level moves with its entry tile, which is put at (-5,-5): it spans -5..5, under
+		// the point where the players drop in (TrackingCamera.HackBackToStart).
+		m_parent.transform.position = new Vector3(-5, -5);
 
 	}
 

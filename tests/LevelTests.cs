@@ -21,13 +21,31 @@ public class LevelTests
 		for (int i = 0; i < 4; i++) { Run.Wait(1f); Run.Press("A_1"); }
 	}
 
+	/// <summary>Waits for the maze to be built and moved into place, before its enemies reach the players.</summary>
+	static void WaitForMaze()
+	{
+		for (int i = 0; i < 200; i++)
+		{
+			LevelAssemblerRuleSetMaze maze = Object.FindObjectOfType<LevelAssemblerRuleSetMaze>();
+			if (maze != null && maze.state == LevelAssembler.eAssemblerState.AssemblyComplete) break;
+			Run.Wait(0.1f);
+		}
+		Run.Wait(1.1f);
+	}
+
 	static string Layout(string name)
 	{
 		return string.Join("\n", Object.FindObjectsOfType<GameObject>().Where(g => g.name.Contains(name))
 			.Select(g => g.name + g.transform.position));
 	}
 
-	static iVector2 Cell(Component c) { return new iVector2(c.transform.position / 10); }
+	// The grid cell of a built maze's object: the maze puts its entry cell (top row, middle) at (-5,-5).
+	static iVector2 Cell(Component c) { return Cell(c.transform.position); }
+	static iVector2 Cell(Vector3 position)
+	{
+		Vector2 extents = Object.FindObjectOfType<LevelAssemblerRuleSetMaze>().levelExtents;
+		return new iVector2((position + new Vector3(5, 5, 0)) / 10 + new Vector3((int)extents.x / 2, extents.y - 1, 0));
+	}
 
 	// Job 4: the forest quest's chunks fill the 5 x 4 grid row by row, elevators come in joined
 	// pairs, and the same seed gives the same chunks and elevators.
@@ -86,7 +104,7 @@ public class LevelTests
 	public void MazeTilesAreConnectedWithMatchingExits()
 	{
 		StartQuest("q_final", 5);
-		Run.Wait(8f);
+		WaitForMaze();
 		Dictionary<iVector2, MazeTile> cells = Maze();
 		List<iVector2> reached = new List<iVector2> { new iVector2(3, 4) };
 		for (int i = 0; i < reached.Count; i++)
@@ -101,19 +119,22 @@ public class LevelTests
 		Assert.Equal(cells.Count, reached.Count);
 	}
 
-	// Job 5 adventure and the mended faults: every wing holds its key after the level settles
-	// (the level offset once moved keys to (-5,-5) from the last wing's root), and seed 7 builds
-	// without the wing root's out-of-bounds exit throwing.
+	// Job 5 adventure and the mended faults: every wing holds its key after the level moves into
+	// place (only the last wing's root, with the keys, once moved, as each wing took over the
+	// level's parent), a wing's root takes the place of the path tile it lands on (both once
+	// stood there), and seed 7 builds without the wing root's out-of-bounds exit throwing.
 	[Fact]
 	public void ExploreWingsHoldTheirKeys()
 	{
 		StartQuest("q_hub", 7, true);
-		Run.Wait(10f);
+		WaitForMaze();
+		foreach (var shared in Object.FindObjectsOfType<MazeTile>().GroupBy(t => Cell(t)).Where(g => g.Count() > 1))
+			Assert.All(shared, t => Assert.NotNull(t.GetComponent<WingRoot>()));
 		LockAndKeyData[] keys = Object.FindObjectsOfType<LockAndKeyData>();
 		Assert.Equal(4, keys.Length);
 		foreach (LockAndKeyData key in keys)
 		{
-			MazeTile tile = Object.FindObjectsOfType<MazeTile>().First(t => t.transform.parent != null && Cell(t).Equals(new iVector2((key.transform.position - new Vector3(5, 5, 0)) / 10)));
+			MazeTile tile = Object.FindObjectsOfType<MazeTile>().First(t => t.transform.parent != null && Cell(t).Equals(Cell(key.transform.position - new Vector3(5, 5, 0))));
 			Assert.NotNull(tile.transform.parent.GetComponent<WingRoot>());
 		}
 	}
@@ -123,7 +144,7 @@ public class LevelTests
 	public void AStarFindsPathThroughBuiltMaze()
 	{
 		StartQuest("q_final", 3);
-		Run.Wait(8f);
+		WaitForMaze();
 		LevelAssemblerRuleSetMaze maze = Object.FindObjectOfType<LevelAssemblerRuleSetMaze>();
 		MethodInfo getPath = typeof(LevelAssemblerRuleSetMaze).GetMethod("GetPath", BindingFlags.NonPublic | BindingFlags.Instance);
 		List<iVector2> path = (List<iVector2>)getPath.Invoke(maze, new object[] { new iVector2(3, 4), new iVector2(1, 0), new List<iVector2>() });
