@@ -77,6 +77,28 @@ public class ElevatorTests
 		Assert.True(ice.m_hint.material.color.a > 0.5f);
 	}
 
+	// Job 15: in the adventure level three keys picked up leave it running; the fourth starts the
+	// celebration and the level closes, the base scene loading again.
+	[Fact]
+	public void FourthKeyClosesTheAdventureLevel()
+	{
+		Run.Start();
+		Run.Wait(1f);
+		Run.Press("Back_1");
+		Run.JoinAndCloseTitle(1);
+		for (int i = 0; i < 200 && (Object.FindObjectOfType<LevelAssemblerRuleSetMaze>() == null || Object.FindObjectOfType<LevelAssemblerRuleSetMaze>().state != LevelAssembler.eAssemblerState.AssemblyComplete); i++) Run.Wait(0.1f);
+		Character c = NetworkManager.staticManager.localCharacterList[0];
+		LevelAssemblerRuleSetMaze maze = Object.FindObjectOfType<LevelAssemblerRuleSetMaze>();
+		for (int i = 0; i < 4; i++)
+		{
+			Object.Instantiate(maze.keyPrefabs[i], (Vector3)c.rootRigidbody2D.position, Quaternion.identity);
+			Run.Wait(i < 3 ? 0.2f : 1.5f);
+			if (i == 2) { Run.Wait(3f); Assert.NotNull(Object.FindObjectOfType<LevelAssemblerRuleSetMaze>()); }
+		}
+		Assert.Null(Object.FindObjectOfType<LevelAssemblerRuleSetMaze>());
+		Assert.NotNull(GameObject.Find("splashAnchor"));
+	}
+
 	static SelectivelyDestructibleBlock MakeLock(int index)
 	{
 		GameObject prefab = LevelAssembler.staticReference.exploreModePrefab.GetComponent<LevelAssemblerRuleSetMaze>().lockPrefabs[index];
