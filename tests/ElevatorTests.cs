@@ -86,7 +86,7 @@ public class ElevatorTests
 		Run.Wait(1f);
 		Run.Press("Back_1");
 		Run.JoinAndCloseTitle(1);
-		for (int i = 0; i < 200 && (Object.FindObjectOfType<LevelAssemblerRuleSetMaze>() == null || Object.FindObjectOfType<LevelAssemblerRuleSetMaze>().state != LevelAssembler.eAssemblerState.AssemblyComplete); i++) Run.Wait(0.1f);
+		LevelTests.WaitForMaze();
 		Character c = NetworkManager.staticManager.localCharacterList[0];
 		LevelAssemblerRuleSetMaze maze = Object.FindObjectOfType<LevelAssemblerRuleSetMaze>();
 		for (int i = 0; i < 4; i++)

@@ -22,7 +22,7 @@ public class LevelTests
 	}
 
 	/// <summary>Waits for the maze to be built and moved into place, before its enemies reach the players.</summary>
-	static void WaitForMaze()
+	internal static void WaitForMaze()
 	{
 		for (int i = 0; i < 200; i++)
 		{
