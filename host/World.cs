@@ -15,7 +15,6 @@ public static partial class Scene
 		Physics2D.IgnoreLayerCollision(allies, allies);
 
 		// Title screen dressing the NetworkManager looks up by name.
-		Make("splashAnchor");
 		Make("TransitionStars", null, typeof(ParticleSystem));
 		Sprite(Make("WhiteBg"), 30f, 20f);
 		GameObject helpText = Make("helpText", null, typeof(BoinkComponent));
@@ -67,10 +66,12 @@ public static partial class Scene
 		WorldUIElementManager ui = Make("WorldUIElementManager").AddComponent<WorldUIElementManager>();
 		ui.messageBoxPrefab = Prefab("MessageBox", typeof(AdjustableBoxBorder));
 
-		// Title lobby: one menu star per pad.
+		// Title lobby: one menu star per pad, under the splash anchor the title closes with; made after
+		// the wardrobe, which MenuStar.Awake reads.
+		GameObject splashAnchor = Make("splashAnchor");
 		for (int i = 1; i <= 5; i++)
 		{
-			GameObject star = Make("MenuStar" + i, null, typeof(BoinkComponent));
+			GameObject star = Make("MenuStar" + i, splashAnchor.transform, typeof(BoinkComponent));
 			star.transform.position = new Vector3(-8f + 4f * i, 2f, 0f);
 			Make("ReadyText", star.transform, typeof(BoinkComponent));
 			Sprite(Make("Camo", star.transform, typeof(CamoflaugeComponent)), 1f, 1f);

@@ -4,10 +4,13 @@ using Xunit;
 
 public class QuestTests
 {
-	// Job 3: after the title the buddy tells the hub's lines, A advances, A picks the first minor
-	// quest, which begins and queues its level.
-	[Fact]
-	public void BriefingChoiceBeginsTheChosenQuest()
+	// Job 3: after the title the buddy tells the hub's lines, A advances, A or B picks a minor
+	// quest, which begins and queues its level. B reaches the buddy only once the title's menu
+	// stars have closed with it.
+	[Theory]
+	[InlineData("A_1", "q_forest")]
+	[InlineData("B_1", "q_desert")]
+	public void BriefingChoiceBeginsTheChosenQuest(string button, string quest)
 	{
 		Run.Start();
 		Run.JoinAndCloseTitle(1);
@@ -16,9 +19,9 @@ public class QuestTests
 		for (int i = 0; i < 3; i++) Run.Press("A_1");
 		Run.Wait(0.5f);
 		Assert.Contains("A: Clear the forest\n\nB: Smash the desert junk\n\n", GUI.LastPassTexts);
-		Run.Press("A_1");
+		Run.Press(button);
 		Run.Wait(5f);
-		Assert.Equal("q_forest", QuestManager.staticReference.activeQuest.name);
+		Assert.Equal(quest, QuestManager.staticReference.activeQuest.name);
 		Assert.True(LevelAssembler.staticReference.levelCreationQueued || Object.FindObjectOfType<LevelAssemblerRuleSetBase>() != null);
 	}
 
