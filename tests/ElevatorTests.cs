@@ -4,7 +4,7 @@ using Xunit;
 
 public class ElevatorTests
 {
-	static Character StartForestLevel()
+	internal static Character StartForestLevel()
 	{
 		Run.Start();
 		Run.JoinAndCloseTitle(1);

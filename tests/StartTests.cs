@@ -51,6 +51,19 @@ public class StartTests
 		Assert.Contains(1, Scene.Manager.m_registeredPlayers);
 	}
 
+	// Job 2: a new pad's A drops a player in mid-level, wearing a camo.
+	[Fact]
+	public void NewPadDropsInMidLevelWithACamo()
+	{
+		ElevatorTests.StartForestLevel();
+		Run.Press("A_1");
+		Run.Wait(3f);
+		Run.Press("A_2");
+		Run.Wait(0.5f);
+		Assert.Equal(2, Scene.Manager.localCharacterList.Count);
+		Assert.NotNull(Scene.Manager.localCharacterList[1].m_currentCamo);
+	}
+
 	static System.Collections.Generic.List<Transform> TrackedObjects()
 	{
 		var field = typeof(TrackingCamera).GetField("transformsToTrack", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
