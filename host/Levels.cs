@@ -418,9 +418,13 @@ public static class LevelPrefabs
 		// Spawn placeholders, direct children of the chunk (the pools only look there).
 		GameObject second = s.second[variant % s.second.Length];
 		float secondY = second == Flyer ? 6f : second == Crawler ? 0.05f : 1f;
-		Spawn("RegularSpawnA", t, 4f, floor(4f) + 1f, VariableContent.eContentCategory.NonEliteEnemySpawn, Walker, 0.5f);
-		Spawn("RegularSpawnB", t, 16f, floor(16f) + secondY, VariableContent.eContentCategory.NonEliteEnemySpawn, second, 0.5f);
-		Spawn("EliteSpawn", t, 10f, floor(10f) + 2f, VariableContent.eContentCategory.EliteEnemySpawn, Elite, 0.1f);
+		// No enemies in the entry chunk: players drop in there.
+		if (kind != "EntryLeft")
+		{
+			Spawn("RegularSpawnA", t, 4f, floor(4f) + 1f, VariableContent.eContentCategory.NonEliteEnemySpawn, Walker, 0.5f);
+			Spawn("RegularSpawnB", t, 16f, floor(16f) + secondY, VariableContent.eContentCategory.NonEliteEnemySpawn, second, 0.5f);
+			Spawn("EliteSpawn", t, 10f, floor(10f) + 2f, VariableContent.eContentCategory.EliteEnemySpawn, Elite, 0.1f);
+		}
 		Spawn("TreasureSpawn", t, ledgeX, floor(ledgeX) + 4f, VariableContent.eContentCategory.RidiculousTreasure, Treasure, 0.2f);
 		Spawn("CrateSpawn", t, 12.5f, floor(12.5f) + 0.5f, VariableContent.eContentCategory.Destructible, Crate, 0.5f);
 		if (s.mud) Spawn("MudSpawn", t, 8f, floor(8f) + 0.2f, VariableContent.eContentCategory.Normal, GunMudPatch, 0.3f);

@@ -9,11 +9,12 @@ public class HudTests
 	static string Screen { get { return string.Join(" | ", GUI.LastPassTexts); } }
 	static string ProgressLine { get { return GameObject.Find("QuestProgress").GetComponent<SimpleUiText>().m_unlocalizedString; } }
 
-	// From the title to the desert level (2 crates, 20 shots) on a level seed where the player stands.
+	// From the title to the desert level (2 crates, 20 shots) on a level seed with no crate in the
+	// landing chunk, so the first shots hit none.
 	static void StartDesert()
 	{
 		Environment.SetEnvironmentVariable("QUEST", "q_desert");
-		Environment.SetEnvironmentVariable("SEED", "2");
+		Environment.SetEnvironmentVariable("SEED", "3");
 		try
 		{
 			Run.Start();
