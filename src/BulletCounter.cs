@@ -50,8 +50,7 @@ public class BulletCounter : MonoBehaviour
 
         //calculate a timer for the fade in and out
         float percent = (m_timer / m_fadeTime);
-        // The clamped result is discarded; percent keeps its raw value.
-        Mathf.Clamp01(percent);
+        percent = Mathf.Clamp01(percent);
         //rendering data for the counter
         Color fadeColor = m_header.GetComponent<SpriteRenderer>().color;
         // Alpha below 0.1 snaps to 0 so the counter disappears fully.

@@ -90,7 +90,7 @@ public class LevelAssemblerRuleSet : LevelAssemblerRuleSetBase{
 			Vector3 pos = cursor * LevelChunk.safeSize;
 
 			// Each chunk sits on the previous column's accumulated ascent, so slopes chain left to
-			// right. The sum is never reset between rows and carries into the next floor.
+			// right. The sum starts again at each row.
 			if (cursor.x >= 1)
 			{
 				GameObject toBeSupplanted = tileGrid[(int)cursor.x-1, (int)cursor.y];
@@ -122,6 +122,7 @@ public class LevelAssemblerRuleSet : LevelAssemblerRuleSetBase{
 		if(cursor.x > levelExtents.x){
 			cursor.x = 0;
 			cursor.y ++;
+			currentTileBaseHeight = 0.0f;
 		}
 
 		if(isCompleted){

@@ -311,9 +311,7 @@ public abstract class LevelAssemblerRuleSetBase : MonoBehaviour {
 			if (!IsFloorAccessible(y))
 				continue;
 			
-			// Uses < here, so the rightmost column never takes chance spawns, unlike the <= in the
-			// pool builder.
-			for (int x = 0; x < levelExtents.x; x++)
+			for (int x = 0; x <= levelExtents.x; x++)
 			{
 				if (tileGrid[x,y])
 				{

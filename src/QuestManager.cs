@@ -611,9 +611,9 @@ public class QuestManager : MonoBehaviour
 
     void EndCelebration()
     {
-        // This value is the square root of 5 and is compared with a squared length, so characters
-        // farther than about 1.5 units are pulled to 5 units from the camera.
-        float fourSQ = Mathf.Sqrt(5.0f);
+        // Compared with a squared length, so characters farther than 5 units are pulled to 5 units
+        // from the camera.
+        float fourSQ = 5.0f * 5.0f;
         foreach (Character c in NetworkManager.staticManager.localCharacterList)
         {
             Vector2 delta = c.rootRigidbody2D.transform.position - TrackingCamera.mainCamera.transform.position;

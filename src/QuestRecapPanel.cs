@@ -74,8 +74,7 @@ public class QuestRecapPanel : MonoBehaviour
             return string.Empty;
         }
 
-        // No space is placed after "difficulty", so the number follows the word directly.
-        return q.name + "\n(difficulty" + QuestManager.staticReference.GetAdjustedChallengeLevelForNGPlus(q) + ")";
+        return q.name + "\n(difficulty " + QuestManager.staticReference.GetAdjustedChallengeLevelForNGPlus(q) + ")";
     }
 
     private string GetObjectivesText()

@@ -252,10 +252,9 @@ public class TrackingCamera : MonoBehaviour {
     }
 
     public bool isOnScreen(Bounds bounds) {
-        // Subtracting the full size, rather than half of it, tests corners twice as far out as the
-        // box. Only two opposite corners are checked.
-        Vector3 topLeft = bounds.center - bounds.size;
-        Vector3 bottomRight = bounds.center + bounds.size;
+        // Only two opposite corners are checked.
+        Vector3 topLeft = bounds.center - bounds.extents;
+        Vector3 bottomRight = bounds.center + bounds.extents;
         if (isOnScreen(topLeft) && isOnScreen(bottomRight)) {
             return true;
         } else {

@@ -215,7 +215,7 @@ public static class Utility {
 		// Screen Y is flipped to GUI space by subtracting from Screen.height.
 		ret.y = Screen.height - screenMax.y;
 		ret.xMax = screenMin.x;
-		ret.yMax = screenMin.y;
+		ret.yMax = Screen.height - screenMin.y;
 		return ret;
 	}
 	

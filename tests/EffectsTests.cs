@@ -146,7 +146,9 @@ public class EffectsTests
 	}
 
 	// Mended TrackingCamera padding and EnhancedUIOnscreenIndicator bounds: a player just past the
-	// right edge counts as off screen, and its indicator is held at the screen edge.
+	// right edge counts as off screen, and its indicator is held at the screen edge. A box wholly
+	// on screen, within its size of that edge, counts as on screen (its corners were once tested
+	// a whole size out).
 	[Fact]
 	public void PlayerPastRightEdgeIsOffscreenAndIndicated()
 	{
@@ -161,5 +163,6 @@ public class EffectsTests
 		float edge = main.ScreenToWorldPoint(new Vector3(Screen.width, 0f)).x;
 		EnhancedUIOnscreenIndicator indicator = Object.FindObjectsOfType<EnhancedUIOnscreenIndicator>().OrderBy(i => i.transform.position.x).Last();
 		Assert.InRange(indicator.transform.position.x, edge - 1f, edge);
+		Assert.True(TrackingCamera.mainCamera.isOnScreen(new Bounds(new Vector3(edge - 0.75f, main.transform.position.y), Vector3.one)));
 	}
 }

@@ -14,7 +14,7 @@ public class HudTests
 	static void StartDesert()
 	{
 		Environment.SetEnvironmentVariable("QUEST", "q_desert");
-		Environment.SetEnvironmentVariable("SEED", "3");
+		Environment.SetEnvironmentVariable("SEED", "4");
 		try
 		{
 			Run.Start();
@@ -39,7 +39,7 @@ public class HudTests
 	{
 		StartDesert();
 		Assert.Equal(2, GUI.LastPassTexts.Count(t => t == "SmashedDestructible: 0/2\nGunFired: 0/20\n" || t == "Objectives:\nSmashedDestructible: 0/2\nGunFired: 0/20\n"));
-		Assert.Contains("q_desert\n(difficulty1)", Screen);
+		Assert.Contains("q_desert\n(difficulty 1)", Screen);
 		Assert.NotEqual(Vector3.zero, GameObject.Find("MessageBox(Clone)").transform.localScale);
 
 		Character player = NetworkManager.staticManager.localCharacterList[0];
@@ -83,7 +83,7 @@ public class HudTests
 		Input.SetButton("Back_1", false);
 		Run.Wait(0.1f);
 		Assert.True(recap.isHidden);
-		Assert.DoesNotContain("q_desert\n(difficulty1)", Screen);
+		Assert.DoesNotContain("q_desert\n(difficulty 1)", Screen);
 		Run.Press("Back_1");
 		Assert.False(recap.isHidden);
 	}

@@ -9,9 +9,10 @@ using iVector2 = LevelAssemblerRuleSetBase.iVector2;
 public class LevelTests
 {
 	/// <summary>Starts the game at the named quest with a fixed seed and waits for its level.</summary>
-	static void StartQuest(string quest, int seed, bool explore = false)
+	static void StartQuest(string quest, int seed, bool explore = false, System.Action setUp = null)
 	{
 		Run.Start();
+		if (setUp != null) setUp();
 		Scene.Manager.DEBUG_seedOverrideActive = true;
 		Scene.Manager.DEBUG_seedOverride = seed;
 		QuestManager quests = Object.FindObjectOfType<QuestManager>();
@@ -48,7 +49,8 @@ public class LevelTests
 	}
 
 	// Job 4: the forest quest's chunks fill the 5 x 4 grid row by row, elevators come in joined
-	// pairs, and the same seed gives the same chunks and elevators.
+	// pairs, and the same seed gives the same chunks and elevators. Chance crates reach the last
+	// column too (it was once skipped).
 	[Fact]
 	public void SameSeedGivesSameChunkLevel()
 	{
@@ -62,14 +64,16 @@ public class LevelTests
 			Assert.Equal(20, chunks.Select(c => c.transform.position).Distinct().Count());
 			Elevator[] elevators = Object.FindObjectsOfType<Elevator>();
 			Assert.NotEmpty(elevators);
+			Assert.Contains(Object.FindObjectsOfType<DestructibleComponent>(), d => d.transform.position.x > 4 * LevelChunk.safeSize);
 			string layout = Layout("Chunk") + Layout("Elevator");
 			if (first != null) Assert.Equal(first, layout);
 			first = layout;
 		}
 	}
 
-	// Job 19: while the level assembles a word balloon shows a line of a shipped conversation;
-	// it closes once the level is complete.
+	// Job 19: while the level assembles a word balloon shows a line of a shipped conversation, in
+	// the GUI rect of its text box (the rect's bottom was once left unflipped, in screen space); it
+	// closes once the level is complete.
 	[Fact]
 	public void LoadingChatterShowsWhileAssembling()
 	{
@@ -85,9 +89,29 @@ public class LevelTests
 			shown = Object.FindObjectOfType<WordBalloon>() != null && GUI.LastPassTexts.Any(t => lines.Contains(t));
 		}
 		Assert.True(shown);
+		WordBalloon balloon = Object.FindObjectOfType<WordBalloon>();
+		Camera cam = Object.FindObjectOfType<TrackingCamera>().GetComponent<Camera>();
+		Rect rect = balloon.transform.LocalRectToScreen(balloon.textBounds, cam);
+		Vector3 top = cam.WorldToScreenPoint(balloon.transform.TransformPoint(new Vector2(0f, balloon.textBounds.yMax)));
+		Vector3 bottom = cam.WorldToScreenPoint(balloon.transform.TransformPoint(new Vector2(0f, balloon.textBounds.y)));
+		Assert.Equal(Screen.height - top.y, rect.yMin, 1);
+		Assert.Equal(Screen.height - bottom.y, rect.yMax, 1);
 		Run.Wait(8f);
 		Assert.Equal(LevelAssembler.eAssemblerState.AssemblyComplete, LevelAssembler.GetRuleSetState());
 		Assert.Null(Object.FindObjectOfType<WordBalloon>());
+	}
+
+	// Mended slope rows: the desert's dunes on two rows (the host's desert has one). Seed 2's first
+	// row ends 2 lower; the second row no longer starts at that height but on its own floor.
+	[Fact]
+	public void SecondRowOfSlopesStartsOnItsOwnFloor()
+	{
+		StartQuest("q_desert", 2, false, () => Object.FindObjectOfType<LevelAssembler>().ruleSetPrefabs[(int)LevelChunk.eTileSet.Desert]
+			.GetComponent<LevelAssemblerRuleSet>().levelExtents = new Vector2(5, 1));
+		Run.Wait(6f);
+		LevelChunk[] chunks = Object.FindObjectsOfType<LevelChunk>();
+		Assert.Contains(chunks, c => c.transform.position == new Vector3(5 * LevelChunk.safeSize, -2f));
+		Assert.Contains(chunks, c => c.transform.position == new Vector3(0f, LevelChunk.safeSize));
 	}
 
 	static Dictionary<iVector2, MazeTile> Maze()

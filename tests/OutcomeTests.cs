@@ -6,14 +6,19 @@ public class OutcomeTests
 	static QuestManager Quests { get { return QuestManager.staticReference; } }
 	static SimpleJSON.JSONNode Save { get { return SaveGame.sInstance.m_saveData; } }
 
-	// From the title to the forest level (the hub's first option).
-	static void StartForest()
+	// From the title to the forest level (the hub's first option), through its briefing's two
+	// pages, until the players land.
+	static void StartForest(params int[] pads)
 	{
 		Run.Start();
-		Run.JoinAndCloseTitle(1);
+		Run.JoinAndCloseTitle(pads);
 		Run.Wait(5f);
-		for (int i = 0; i < 4; i++) Run.Press("A_1");
-		Run.Wait(7f);
+		for (int i = 0; i < 4; i++) { Run.Wait(1f); Run.Press("A_1"); }
+		Run.Wait(6f);
+		Run.Press("A_1");
+		Run.Wait(3f);
+		Run.Press("A_1");
+		Run.Wait(4f);
 	}
 
 	// Job 13: the forest's kills complete it: the save records it and the hub offers the other
@@ -22,7 +27,7 @@ public class OutcomeTests
 	[Fact]
 	public void EventsCompleteQuestsAndAWipeFailsOne()
 	{
-		StartForest();
+		StartForest(1);
 		Assert.Equal("q_forest", Quests.activeQuest.name);
 		for (int i = 0; i < 3; i++) QuestManager.BroadcastQuestEvent(QuestManager.eQuestEvent.EnemyKilled);
 		Run.Wait(12f);
@@ -45,6 +50,21 @@ public class OutcomeTests
 		Assert.False(QuestManager.IsQuestComplete("q_cave"));
 		Assert.Equal("q_cave", Quests.activeQuest.name);
 		Assert.True(LevelAssembler.staticReference.levelCreationQueued || Object.FindObjectOfType<LevelAssemblerRuleSetBase>().state != LevelAssembler.eAssemblerState.DestructionComplete);
+	}
+
+	// Mended EndCelebration threshold: players 2 units either side of the camera are left where
+	// they are as the celebration ends (they were pulled out to 5 units); only farther ones are
+	// pulled in to 5.
+	[Fact]
+	public void CelebrationLeavesPlayersNearTheCameraInPlace()
+	{
+		StartForest(1, 2);
+		var players = NetworkManager.staticManager.localCharacterList;
+		players[1].rootRigidbody2D.position = players[0].rootRigidbody2D.position + new Vector2(4f, 0f);
+		Run.Wait(0.5f);
+		for (int i = 0; i < 3; i++) QuestManager.BroadcastQuestEvent(QuestManager.eQuestEvent.EnemyKilled);
+		Run.Wait(1.5f);
+		Assert.Equal(4f, players[1].rootRigidbody2D.position.x - players[0].rootRigidbody2D.position.x, 1);
 	}
 
 	// Job 13: the final quest ends in the credits: the save keeps only ng+, A reloads the title,
