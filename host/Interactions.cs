@@ -1,5 +1,6 @@
 // The home area's machines: the vending machine, the loot flag pile and the wardrobe (locked, so
-// hidden until their unlock quests), a wardrobe pickup, and the crafting panels' elements.
+// hidden until their unlock quests), a wardrobe pickup, the director, and the crafting panels'
+// elements.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -7,8 +8,16 @@ public static partial class Scene
 {
 	static partial void BuildInteractions()
 	{
-		// DEMO=1 in the environment: the scene's demo setting, whose own path unlocks every machine.
-		if (System.Environment.GetEnvironmentVariable("DEMO") == "1") Manager.isDemo = true;
+		// DEMO=1 in the environment: the scene's demo setting, whose own path unlocks every machine,
+		// and each player wears its pad's camo (the wardrobe's three, in turn).
+		if (System.Environment.GetEnvironmentVariable("DEMO") == "1")
+		{
+			Manager.isDemo = true;
+			DemoAssignedPlayerColor colors = Manager.playerPrefab.transform.Find("_root").gameObject.AddComponent<DemoAssignedPlayerColor>();
+			List<Wearable> clothes = Root("WardrobeManager").GetComponent<WardrobeManager>().clothingList;
+			colors.defaultCamoMap = new List<WearableCamo>();
+			for (int i = 0; i <= 5; i++) colors.defaultCamoMap.Add((WearableCamo)clothes[4 + i % 3]);
+		}
 
 		// The home floor spans x -22..0 with its top at y 1.5; players spawn around x -11.
 		// A wall at the floor's left end, so nobody walks off it.
@@ -41,12 +50,29 @@ public static partial class Scene
 		camo.isUnlocked = true;
 		camo.Init(Root("WardrobeManager").GetComponent<WardrobeManager>().clothingList[6]); // Arctic
 
+		// The director, at the home floor's far end: shot down, he falls apart (his parts' bodies
+		// drop) and the credits play the mean ending.
+		GameObject director = Make("Director", null, typeof(DamagableComponent), typeof(DestructibleComponent), typeof(Animator), typeof(DirectorBud));
+		director.transform.position = new Vector3(-18.5f, 2.5f, 0f);
+		director.GetComponent<DamagableComponent>().initialBaseHealth = 1f;
+		Box(director, 1f, 2f, true);
+		director.layer = LayerMask.NameToLayer("Destructibles");
+		for (int i = 0; i < 2; i++)
+		{
+			GameObject part = Make(i == 0 ? "DirectorHead" : "DirectorBody", director.transform, typeof(Rigidbody2D));
+			part.transform.localPosition = new Vector3(0f, 0.7f - i, 0f);
+			part.GetComponent<Rigidbody2D>().isKinematic = true;
+			Sprite(part, 0.8f, 0.6f);
+			Box(part, 0.8f, 0.6f);
+			part.layer = LayerMask.NameToLayer("Ignore Raycast");
+		}
+
 		// Crafting panels: a gunbuck count row, then a label and a slider per gun property, in the
 		// order of UICrafting's labels (armor piercing, burst, magazine, rate of fire, accuracy).
 		GameObject slider = CraftingSlider();
 		for (int i = 1; i <= 5; i++)
 		{
-			UICrafting crafting = Root("CraftingPanel" + i).GetComponent<UICrafting>();
+			UICrafting crafting = Root("CraftingHelp").transform.Find("CraftingPanel" + i).GetComponent<UICrafting>();
 			crafting.m_extents = new Rect((i - 1) * 256 + 8, 120, 240, 480);
 			crafting.m_elements = new List<GameObject> { null, null, null, slider, null, slider, null, slider, null, slider, null, slider };
 			crafting.m_currency = Campaign.Loc("currency");

@@ -79,10 +79,15 @@ public static class LevelPrefabs
 		barrier.GetComponent<Animator>().AddEvent("open", "BoinkOut", 0f, true);
 		barrier.GetComponent<Animator>().AddEvent("open", "BoinkIn", 0f, false);
 
-		// The success banner pops in over the view when a quest is done.
-		SuccessBanner = Scene.Make("SuccessBanner", null, typeof(BoinkComponent));
+		// The success banner pops in over the view when a quest is done; its gobo cycles its colour
+		// through the celebration.
+		SuccessBanner = Scene.Make("SuccessBanner", null, typeof(BoinkComponent), typeof(GoboComponent));
 		SuccessBanner.GetComponent<BoinkComponent>().startBoinkedOut = true;
-		Scene.Sprite(SuccessBanner, 8f, 2f);
+		GoboComponent gobo = SuccessBanner.GetComponent<GoboComponent>();
+		gobo.loadingMask = Scene.Sprite(SuccessBanner, 8f, 2f).sprite;
+		gobo.cycleDuration = 0.5f;
+		gobo.fadedOutColor = new Color(1f, 0.8f, 0.2f);
+		gobo.fadedInColor = Color.white;
 		GameObject view = Scene.Root("GameplayCamera");
 		if (view != null) SuccessBanner.transform.SetParent(view.transform, false);
 		SuccessBanner.transform.localPosition = new Vector3(0f, 4f, 10f);

@@ -143,6 +143,15 @@ public static class PlayerPrefab
 		frob.AddComponent<FrobIndicator>();
 		frob.AddComponent<BoinkComponent>().startBoinkedOut = true;
 
+		// The name plate over the head (it detaches itself and follows): its corners are its extents.
+		GameObject plate = Scene.Make("NamePlate", body.transform, typeof(WorldSpaceExtents), typeof(NamePlate));
+		plate.transform.localPosition = new Vector3(0f, 3.6f, 0f);
+		WorldSpaceExtents plateExtents = plate.GetComponent<WorldSpaceExtents>();
+		plateExtents.upperLeft = Scene.Make("UpperLeft", plate.transform);
+		plateExtents.upperLeft.transform.localPosition = new Vector3(-1f, 0.4f, 0f);
+		plateExtents.lowerRight = Scene.Make("LowerRight", plate.transform);
+		plateExtents.lowerRight.transform.localPosition = new Vector3(1f, -0.4f, 0f);
+
 		GameObject offscreen = Part("OffscreenIndicator", root, 0f, 0f, 0.6f, 0.6f, false);
 		offscreen.AddComponent<EnhancedUIOnscreenIndicator>();
 		GameObject countdown = Scene.Make("OffscreenCountdown", offscreen.transform, typeof(TextMesh), typeof(OffscreenCountdown));

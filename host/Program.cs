@@ -75,6 +75,8 @@ public static class Program
 				SpriteRenderer sr = r as SpriteRenderer;
 				text += " renderer=" + (r.enabled ? "on" : "off");
 				if (sr != null) text += string.Format(CultureInfo.InvariantCulture, " color=({0:0.##}, {1:0.##}, {2:0.##}, {3:0.##})", sr.color.r, sr.color.g, sr.color.b, sr.color.a);
+				Color m = r.sharedMaterial != null ? r.sharedMaterial.color : Color.white;
+				if (m != Color.white) text += string.Format(CultureInfo.InvariantCulture, " material=({0:0.##}, {1:0.##}, {2:0.##}, {3:0.##})", m.r, m.g, m.b, m.a);
 			}
 			AudioSource au = g.GetComponent<AudioSource>();
 			if (au != null && au.clip != null) text += " clip=" + au.clip.name + (au.isPlaying ? " playing" : "");

@@ -84,10 +84,13 @@ public static partial class Scene
 		modes.m_exploreModeIndicator = Sprite(Make("ExploreMode", modes.transform, typeof(BoinkComponent)), 2f, 1f);
 		modes.m_exploreModeIndicator.enabled = false;
 
-		// Crafting panels, one per pad.
+		// Crafting panels, one per pad, under the help shown while any of them is open.
+		CraftingHelp help = Make("CraftingHelp").AddComponent<CraftingHelp>();
+		help.m_helpRoot = Make("CraftingHelpText", help.transform);
+		Sprite(help.m_helpRoot, 6f, 1f);
 		for (int i = 1; i <= 5; i++)
 		{
-			GameObject panel = Make("CraftingPanel" + i, null, typeof(BoinkComponent));
+			GameObject panel = Make("CraftingPanel" + i, help.transform, typeof(BoinkComponent));
 			UICrafting crafting = panel.AddComponent<UICrafting>();
 			crafting.m_inputIndex = i;
 			crafting.m_elements = new List<GameObject>();

@@ -58,7 +58,7 @@ public class NamePlate : MonoBehaviour {
 		}
 		
 		// The name is hidden while the owner moves faster than 5 units per second.
-		if (owner.GetComponent<Rigidbody2D>().velocity.magnitude <= maxVisibleVelocity)
+		if (owner.rootRigidbody2D.velocity.magnitude <= maxVisibleVelocity)
 		{
 			isHidden = false;
 		}

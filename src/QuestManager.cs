@@ -545,6 +545,7 @@ public class QuestManager : MonoBehaviour
         if ( bIsGoodNews )
         {
             Utility.NullGuard(successBanner, SuccessBannerBoinkIn);
+            Utility.NullGuard(successBanner, SuccessBannerGoboLoading);
         }
         
         // forbid quest abandoning

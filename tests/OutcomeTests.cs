@@ -67,10 +67,9 @@ public class OutcomeTests
 		Assert.Equal(4f, players[1].rootRigidbody2D.position.x - players[0].rootRigidbody2D.position.x, 1);
 	}
 
-	// Job 13: the final quest ends in the credits: the save keeps only ng+, A reloads the title,
-	// and the next run reads ng+ (its quests are harder).
-	[Fact]
-	public void FinalQuestRollsCreditsAndSetsNgPlus()
+	// The final quest, saved as the current one, begun from the title (atHome runs in the base
+	// before it) and finished.
+	static void FinishFinalQuest(System.Action atHome = null)
 	{
 		Run.Start();
 		Run.Wait(0.1f);
@@ -79,10 +78,19 @@ public class OutcomeTests
 		SaveGame.DoSave();
 		Application.LoadLevel(0);
 		Run.JoinAndCloseTitle(1);
+		if (atHome != null) atHome();
 		Run.Wait(8f);
 		Assert.Equal("q_final", Quests.activeQuest.name);
 		Input.PressKey(KeyCode.Backspace);
 		Run.Wait(15f);
+	}
+
+	// Job 13: the final quest ends in the credits: the save keeps only ng+, A reloads the title,
+	// and the next run reads ng+ (its quests are harder).
+	[Fact]
+	public void FinalQuestRollsCreditsAndSetsNgPlus()
+	{
+		FinishFinalQuest();
 		Assert.Equal("1", (string)Save[SaveGame.kNgPlusKey]);
 		Assert.Null((string)Save["currentQuest"]);
 		Assert.Equal(0, Save["completedQuests"].Count);
@@ -91,5 +99,24 @@ public class OutcomeTests
 		for (int i = 0; i < 3 && GameObject.Find("Credits(Clone)") != null; i++) { Run.Press("A_1"); Run.Wait(1f); }
 		Assert.Null(GameObject.Find("Credits(Clone)"));
 		Assert.Equal(2, Quests.cachedNGPlusStatus);
+	}
+
+	// Jobs 13 and 18: a player who shoots the director in the base makes the credits play the
+	// mean ending.
+	[Fact]
+	public void ShootingTheDirectorMakesTheEndingMean()
+	{
+		FinishFinalQuest(() =>
+		{
+			Character c = NetworkManager.staticManager.localCharacterList[0];
+			c.rootRigidbody2D.position = (Vector2)GameObject.Find("Director").transform.position + new Vector2(4f, 0f);
+			Input.SetAxis("L_XAxis_1", -1f);
+			Run.Wait(0.1f);
+			Input.SetAxis("L_XAxis_1", 0f);
+			Input.SetAxis("Triggers_1", -1f);
+			Run.Wait(0.3f);
+			Input.SetAxis("Triggers_1", 0f);
+		});
+		Assert.Equal("meanEnding", GameObject.Find("ContextMusic").GetComponent<AudioSource>().clip.name);
 	}
 }

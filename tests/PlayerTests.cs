@@ -45,6 +45,21 @@ public class PlayerTests
 		Assert.Equal(y, body.position.y, 1);
 	}
 
+	// Job 10: the player's name plate shows its name and gunbucks, and hides while the player
+	// slides (faster than 5 units a second).
+	[Fact]
+	public void NamePlateShowsGunbucksUnlessMovingFast()
+	{
+		Character c = Join();
+		string plate = c.name + "\n$" + c.GetComponent<UIVending>().GetGunbucks();
+		Assert.Contains(plate, GUI.LastPassTexts);
+		Input.SetAxis("L_XAxis_1", 1f);
+		Run.Wait(0.2f);
+		Run.Press("X_1");
+		Input.SetAxis("L_XAxis_1", 0f);
+		Assert.DoesNotContain(plate, GUI.LastPassTexts);
+	}
+
 	// Job 7: a shot at an enemy in front costs a round and takes its health.
 	[Fact]
 	public void FiringAtAnEnemyLowersItsHealthAndTheAmmo()
