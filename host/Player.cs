@@ -143,14 +143,8 @@ public static class PlayerPrefab
 		frob.AddComponent<FrobIndicator>();
 		frob.AddComponent<BoinkComponent>().startBoinkedOut = true;
 
-		// The name plate over the head (it detaches itself and follows): its corners are its extents.
-		GameObject plate = Scene.Make("NamePlate", body.transform, typeof(WorldSpaceExtents), typeof(NamePlate));
-		plate.transform.localPosition = new Vector3(0f, 3.6f, 0f);
-		WorldSpaceExtents plateExtents = plate.GetComponent<WorldSpaceExtents>();
-		plateExtents.upperLeft = Scene.Make("UpperLeft", plate.transform);
-		plateExtents.upperLeft.transform.localPosition = new Vector3(-1f, 0.4f, 0f);
-		plateExtents.lowerRight = Scene.Make("LowerRight", plate.transform);
-		plateExtents.lowerRight.transform.localPosition = new Vector3(1f, -0.4f, 0f);
+		// The name plate over the head, within its extents' corners (it detaches itself and follows).
+		Scene.Extents(body.transform, "NamePlate", -1f, 4f, 1f, 3.2f).gameObject.AddComponent<NamePlate>();
 
 		GameObject offscreen = Part("OffscreenIndicator", root, 0f, 0f, 0.6f, 0.6f, false);
 		offscreen.AddComponent<EnhancedUIOnscreenIndicator>();

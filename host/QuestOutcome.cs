@@ -41,8 +41,8 @@ public static partial class Scene
 		panel.descriptionExtents = Extents(view, "DescriptionExtents", -14f, -5.5f, -8f, -7.5f);
 	}
 
-	// A WorldSpaceExtents with its two corners, at these x/y in the starting camera's view.
-	static WorldSpaceExtents Extents(Transform parent, string name, float left, float top, float right, float bottom)
+	// A WorldSpaceExtents with its two corners at these local x/y (on the camera: in its starting view).
+	internal static WorldSpaceExtents Extents(Transform parent, string name, float left, float top, float right, float bottom)
 	{
 		GameObject g = Make(name, parent);
 		GameObject upperLeft = Make("UpperLeft", g.transform);
