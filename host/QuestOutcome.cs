@@ -41,7 +41,7 @@ public static partial class Scene
 		panel.descriptionExtents = Extents(view, "DescriptionExtents", -14f, -5.5f, -8f, -7.5f);
 	}
 
-	// A WorldSpaceExtents with its two corners at these local x/y (on the camera: in its starting view).
+	// A WorldSpaceExtents with its two corners at these local x/y (on the camera: its starting view).
 	internal static WorldSpaceExtents Extents(Transform parent, string name, float left, float top, float right, float bottom)
 	{
 		GameObject g = Make(name, parent);
