@@ -561,9 +561,8 @@ public class Character : MonoBehaviour, IDamagable, IFrobbable {
 		if(line == "wearables") {
 			data.wearables = new List<string>();
 			line = reader.ReadLine();
-			// The wearables list ends only at the "gun properties" line. That line must follow the
-			// wearables, or ReadLine eventually returns null and Trim fails.
-			while(line != "gun properties") {
+			// The wearables list ends at the "gun properties" line or the end of the file.
+			while(line != "gun properties" && line != null) {
 				data.wearables.Add( line.Trim() );
 
 				line = reader.ReadLine();
@@ -573,11 +572,11 @@ public class Character : MonoBehaviour, IDamagable, IFrobbable {
 			data.gunProperties = new List<float>();
 			line = reader.ReadLine();
 			// This is a do-while, so the first line after the header is always parsed as a float.
-			// The loop stops at "flag" or "completed quests".
+			// The loop stops at "flag", "completed quests" or the end of the file.
 			do {
 				data.gunProperties.Add(float.Parse(line));
 				line = reader.ReadLine();
-			} while(line != "flag" && line != "completed quests");
+			} while(line != "flag" && line != "completed quests" && line != null);
 		}
 		if(line == "flag") {
 			line = reader.ReadLine();
@@ -606,6 +605,9 @@ public class Character : MonoBehaviour, IDamagable, IFrobbable {
 	public void LoadCharacter(string fileName) {
 		saveLoadData = GetSerializationDataFromSave(fileName);
 		this.name = fileName;
+		if(saveLoadData == null) {
+			return;
+		}
 		vendingUI.SetCurrency(saveLoadData.gunbucks);
 
 		Gun gun = GetComponent<Gun>();
@@ -633,9 +635,8 @@ public class Character : MonoBehaviour, IDamagable, IFrobbable {
 					WardrobeManager.Wear(this.transform, item);
 				
 			}
-			// Queued quest unlocks run only when the save held a wearables section.
-			StartCoroutine(QuestManager.staticReference.ExecuteQueuedUnlocks(true));		
 		}
+		StartCoroutine(QuestManager.staticReference.ExecuteQueuedUnlocks(true));
 
         foreach (var playerLoadedDel in playerLoadedDelegates)
         {

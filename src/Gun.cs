@@ -527,8 +527,7 @@ public class Gun : MonoBehaviour
         properties = new GunProperties();
 
         properties.armorPiercingValue = newData[0];
-        // This cast to uint drops the fractional part of the damage.
-        properties.bulletDamage = (uint)newData[1];
+        properties.bulletDamage = newData[1];
         properties.burstSize = (int)newData[2];
         properties.fullReloadTime = newData[3];
         properties.magazineSize = (uint)newData[4];

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -108,6 +109,30 @@ public class PlayerTests
 		NetworkManager.staticManager.RespawnAll();
 		Assert.False(c.isGhost);
 		Assert.Equal(4f, health.health);
+	}
+
+	// Character.LoadCharacter on a .gbc file in the save folder: a missing file leaves the
+	// character as it was (it threw); gun properties or wearables as the last section end the
+	// read (it read past the end); a fractional damage is kept (cut to a whole number); completed
+	// quests with no wearables section still run their unlocks (the forest's: the vending machine).
+	[Fact]
+	public void SaveFileLoadsIntoTheCharacter()
+	{
+		Character c = Join();
+		string bud = Path.Combine(Path.GetDirectoryName(SaveGame.sInstance.m_saveFileName), "bud");
+		c.LoadCharacter(bud);
+		File.WriteAllText(bud + ".gbc", "wearables\nTopHat\n");
+		Assert.Equal(new List<string> { "TopHat" }, c.GetSerializationDataFromSave(bud).wearables);
+		string gun = "gun properties\n0\n1.5\n1\n1.5\n10\n0.25\n0.1\n0\n0\n0\n";
+		File.WriteAllText(bud + ".gbc", "currency\n7\n" + gun);
+		c.LoadCharacter(bud);
+		Assert.Equal(1.5f, c.GetComponent<Gun>().GetGunProperties(Loot.eLootTypes.BulletDamage));
+		Assert.Equal(10, c.maxBulletCount);
+		Assert.False(Object.FindObjectOfType<FrobVendor>().isUnlocked);
+		File.WriteAllText(bud + ".gbc", gun + "completed quests\nq_forest\n");
+		c.LoadCharacter(bud);
+		Run.Wait(5f);
+		Assert.True(Object.FindObjectOfType<FrobVendor>().isUnlocked);
 	}
 
 	// Job 7 / Gun:291-299: the spread offset (radians) keyed the burst by its int part, always 0,
