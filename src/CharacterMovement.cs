@@ -450,7 +450,7 @@ public class CharacterMovement : MonoBehaviour {
 			{
 				m_frobHint.BoinkIn();
 			}
-			else if (m_frobHint.transform.localScale.sqrMagnitude > 0.01f && m_frobHint.state == BoinkComponent.State_None)
+			else if (owner.touchingElevator.state != Elevator.eElevatorState.WaitingForPassengers && m_frobHint.transform.localScale.sqrMagnitude > 0.01f && m_frobHint.state == BoinkComponent.State_None)
 			{
 				m_frobHint.BoinkOut();
 			}

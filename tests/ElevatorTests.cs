@@ -56,6 +56,24 @@ public class ElevatorTests
 		Assert.False(c.rootRigidbody2D.isKinematic);
 	}
 
+	// Job 14: the hint over a player at an elevator stays up while the elevator waits for
+	// passengers; it was boinked out as soon as it was in, and so flickered in and out.
+	[Fact]
+	public void ElevatorHintStaysWhileTheElevatorWaits()
+	{
+		Character c = StartForestLevel();
+		Elevator bottom = Object.FindObjectsOfType<Elevator>().OrderBy(e => e.transform.position.y).First();
+		c.rootRigidbody2D.position = (Vector2)bottom.transform.position + new Vector2(0f, -1f);
+		Run.Wait(1f);
+		Transform hint = c.transform.parent.GetComponentInChildren<FrobIndicator>().transform;
+		for (int i = 0; i < 60; i++)
+		{
+			Engine.Frame();
+			Assert.Equal(Elevator.eElevatorState.WaitingForPassengers, bottom.state);
+			Assert.True(hint.localScale.x > 0.9f);
+		}
+	}
+
 	// Job 15: a held key of the block's type opens it when the holder shoots it; a wrong key
 	// only shows the hint.
 	[Fact]
