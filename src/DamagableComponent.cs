@@ -142,8 +142,9 @@ public class DamagableComponent : MonoBehaviour {
 	[RPC]
 	public void Suicide()
 	{
-		// The source is this object, so YouKilled goes to its own IDamagable. If shielded, the
-		// damage hits the shield instead.
+		// The source is this object, so YouKilled goes to its own IDamagable. A shield is dropped
+		// first, so the damage reaches health.
+		isShielded = false;
 		Damage(initialHealth,gameObject);
 
 		Vector3 averagePosition = TrackingCamera.mainCamera.AveragePosition(gameObject);

@@ -62,6 +62,12 @@ public class EnemyTests
 		for (int i = 0; i < 20; i++) elites.Add(PlayerTests.Spawn("EliteEnemy", new Vector3(-20f + i, 30f, 0f)));
 		Run.Wait(0.05f);
 		Assert.True(elites.Count(e => e.GetComponent<DamagableComponent>().GetShielded()) < 20);
+
+		// DamagableComponent.Suicide on a shielded elite: the shield took it all and it lived.
+		DamagableComponent shielded = elites[0].GetComponent<DamagableComponent>();
+		shielded.SetShielded();
+		shielded.Suicide();
+		Assert.True(shielded.health <= 0f);
 	}
 
 	// WallCrawlerEnemy.Killed: base.Killed pays out, and it paid out a second time.
@@ -102,5 +108,19 @@ public class EnemyTests
 		GameObject crawler = PlayerTests.Spawn("WallCrawler", new Vector3(-14f, 1.55f, 0f));
 		Run.Wait(3f);
 		Assert.True(crawler.transform.position.y > 2f);
+	}
+
+	// Utility.SweptCircleCheck: a thin box 2 to the side of a sweep of radius 2 is hit; the side
+	// lines lay 1 to the side whatever the radius, and missed it.
+	[Fact]
+	public void SweptCircleReachesItsRadius()
+	{
+		Run.Start();
+		GameObject box = new GameObject("TestBox");
+		box.transform.position = new Vector3(-12f, 12f, 0f);
+		box.AddComponent<BoxCollider2D>().size = new Vector2(1f, 0.2f);
+		Engine.Frame();
+		RaycastHit2D hit = Utility.SweptCircleCheck(new Vector2(-16f, 10f), new Vector2(-8f, 10f), 1 << LayerMask.NameToLayer("Default"), 2f);
+		Assert.True(hit.collider == box.GetComponent<BoxCollider2D>());
 	}
 }
