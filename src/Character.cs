@@ -505,7 +505,7 @@ public class Character : MonoBehaviour, IDamagable, IFrobbable {
 		}
 		FadeToAlpha(1.0f);
 
-		if(flag != null) {
+		if(flag != null && LootPinataComponent.lootColorTable != null) {
 			flag.GetComponent<Renderer>().material.color =
 				new Color(LootPinataComponent.lootColorTable[flagType].r,
 					  LootPinataComponent.lootColorTable[flagType].g,

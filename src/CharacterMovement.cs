@@ -593,7 +593,7 @@ public class CharacterMovement : MonoBehaviour {
 		{
 			StartCoroutine(w.BeginWarp(WarpInComponent.eWarpType.warpOut));
 		}
-		while (!warpComponents[0].isComplete)
+		while (warpComponents.Length > 0 && !warpComponents[0].isComplete)
 		{
 			yield return new WaitForEndOfFrame();
 		}

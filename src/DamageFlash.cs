@@ -69,6 +69,7 @@ public class DamageFlash : MonoBehaviour
                     // One count is used up per completed red-and-back cycle, so after a hit sets
                     // the count to 2, the flash plays twice.
                     flashCount--;
+                    flashState = eDamageFlashState.FadeToRed;
                 }
             }
 

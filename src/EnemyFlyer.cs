@@ -16,7 +16,7 @@ public class EnemyFlyer : Enemy {
 		{
 			RaycastHit2D scanHit = Physics2D.Raycast(transform.position, Vector2.up, Mathf.Infinity, 1 << LayerMask.NameToLayer("Default"));
 			// The enemy snaps to the ceiling only if the upward ray hits something.
-			if (scanHit.fraction != 0f)
+			if (scanHit.collider != null)
 			{
 				transform.position = scanHit.point;
 			}
