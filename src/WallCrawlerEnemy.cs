@@ -189,6 +189,7 @@ public class WallCrawlerEnemy : Enemy {
 			fader.m_fadeCompleteCallback = Cleanup;
 			fader.FadeOut(5);
 		}
+		GetComponent<ColorFadeChildren>().FadeOut(5);
 	}
 	
 	public void Cleanup() {
