@@ -61,8 +61,10 @@ public class QuestBuddyUI : MonoBehaviour {
 			else if (Utility.IsAnyonePressing("Y") > 0 && m_optionCount > 3)
 				ChooseOption(3);	
 		}
-		else if (!NetworkManager.staticManager.m_isStoryMode)
+		else if (m_state == state.eAdvanceable && !NetworkManager.staticManager.m_isStoryMode)
 		{
+			// Once only, not on every frame the panel takes to shrink.
+			m_state = state.eInactive;
 			ProceedToQuest();
 			NetworkManager.staticManager.GenerateLevel();
 		}
@@ -172,7 +174,9 @@ public class QuestBuddyUI : MonoBehaviour {
 		// text is queued.
 		m_optionCount = 0;
 
-		StartCoroutine( StallForCascade() );
+		// An earlier stall still waiting is dropped, so only this quest's text is queued.
+		StopCoroutine( "StallForCascade" );
+		StartCoroutine( "StallForCascade" );
 	}
 
 	IEnumerator StallForCascade()

@@ -6,19 +6,23 @@ public class QuestTests
 {
 	// Job 3: after the title the buddy tells the hub's lines, A advances, A or B picks a minor
 	// quest, which begins and queues its level. B reaches the buddy only once the title's menu
-	// stars have closed with it.
+	// stars have closed with it. The hub arriving again (forced) while the buddy still waits for
+	// players is told once: X, a third option, is not offered.
 	[Theory]
 	[InlineData("A_1", "q_forest")]
 	[InlineData("B_1", "q_desert")]
 	public void BriefingChoiceBeginsTheChosenQuest(string button, string quest)
 	{
 		Run.Start();
+		Run.Wait(0.5f);
+		QuestBuddyUI.NewQuestBegun(QuestManager.staticReference.initialQuest, true);
 		Run.JoinAndCloseTitle(1);
 		Run.Wait(5f);
 		Assert.Contains("Welcome to the base, buds!", GUI.LastPassTexts);
 		for (int i = 0; i < 3; i++) Run.Press("A_1");
 		Run.Wait(0.5f);
 		Assert.Contains("A: Clear the forest\n\nB: Smash the desert junk\n\n", GUI.LastPassTexts);
+		Run.Press("X_1");
 		Run.Press(button);
 		Run.Wait(5f);
 		Assert.Equal(quest, QuestManager.staticReference.activeQuest.name);
@@ -45,4 +49,5 @@ public class QuestTests
 		LocalizableText.RefreshLoc(SystemLanguage.English);
 		Assert.Equal("Big\nboss \"A\"", LocalizableText.GetLocalizedText("enemy_eliteName"));
 	}
+
 }
