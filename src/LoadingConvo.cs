@@ -61,9 +61,8 @@ public class LoadingConvo
     {
         LoadingConvo convo = new LoadingConvo();
 
-        // Trim removes any of the characters in ".convo" from both ends, not the suffix, so names
-        // beginning or ending in those letters lose them too.
-        convo.handle = fileName.Trim(".convo".ToCharArray()).Trim(Path.DirectorySeparatorChar);
+        // The handle is the file's name without its folder and its ".convo" suffix.
+        convo.handle = Path.GetFileNameWithoutExtension(fileName);
         
         // The reader is never closed, and the constructor throws rather than returning null on a
         // missing file.

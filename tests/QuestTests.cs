@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -50,4 +51,12 @@ public class QuestTests
 		Assert.Equal("Big\nboss \"A\"", LocalizableText.GetLocalizedText("enemy_eliteName"));
 	}
 
+	// Job 19: the loading chatter's conversations are named by their files, without folder or
+	// suffix.
+	[Fact]
+	public void ConversationHandlesAreTheFileNames()
+	{
+		var convos = LoadingConvo.BuildConversationList(Path.Combine(Resources.Root, "conversations"));
+		Assert.Equal(new[] { "are_we_there", "gunbucks" }, convos.Select(c => c.handle).OrderBy(h => h));
+	}
 }
