@@ -5,7 +5,7 @@ public class ObjectiveHintPanel : MonoBehaviour {
 	
 	WorldSpaceExtents textExtents;
 	Rect textRect;
-	string objectiveText;
+	string objectiveText = string.Empty;
 	AdjustableBoxBorder UIBox;
 	BoinkComponent UiBoxBoink;
 
@@ -65,8 +65,8 @@ public class ObjectiveHintPanel : MonoBehaviour {
 	void OnGUI() {
 		string currentText = GetObjectivesText();
 
-		// Pops the box in when text appears and out when it empties. objectiveText starts null, so
-		// a first non-empty text does not pop it in.
+		// Pops the box in when text appears and out when it empties. objectiveText starts empty, as
+		// the box starts hidden, so a first non-empty text pops it in.
 		if (objectiveText != currentText) {
 			if (objectiveText == string.Empty) {
 				UiBoxBoink.BoinkIn();

@@ -41,6 +41,10 @@ public class HudTests
 		Assert.Equal(2, GUI.LastPassTexts.Count(t => t == "SmashedDestructible: 0/2\nGunFired: 0/20\n" || t == "Objectives:\nSmashedDestructible: 0/2\nGunFired: 0/20\n"));
 		Assert.Contains("q_desert\n(difficulty 1)", Screen);
 		Assert.NotEqual(Vector3.zero, GameObject.Find("MessageBox(Clone)").transform.localScale);
+		// A hint panel that starts while the quest is on pops its box in as well.
+		UnityEngine.Object.Instantiate(GameObject.Find("ObjectiveHintPanel"));
+		Run.Wait(1f);
+		Assert.NotEqual(Vector3.zero, UnityEngine.Object.FindObjectOfType<AdjustableBoxBorder>().transform.localScale);
 
 		Character player = NetworkManager.staticManager.localCharacterList[0];
 		Input.SetButton("Back_1", true);
