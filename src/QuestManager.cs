@@ -635,8 +635,7 @@ public class QuestManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Matches by name so that quests stored as strings can trigger unlocks; flag unlocks are not
-    /// handled by name.
+    /// Matches by name so that quests stored as strings can trigger unlocks.
     /// </summary>
     public void QueueUnlocks(string questName)
     {
@@ -647,6 +646,10 @@ public class QuestManager : MonoBehaviour
         if ((WardrobeUnlockQuest && questName == WardrobeUnlockQuest.name) || NetworkManager.staticManager.isDemo )
         {
             QueueUnlocks(WardrobeUnlockQuest);
+        }
+        if ((FlagUnlockQuest && questName == FlagUnlockQuest.name) || NetworkManager.staticManager.isDemo )
+        {
+            QueueUnlocks(FlagUnlockQuest);
         }
     }
 

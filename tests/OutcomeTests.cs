@@ -23,7 +23,7 @@ public class OutcomeTests
 
 	// Job 13: the forest's kills complete it: the save records it and the hub offers the other
 	// quest; the desert (Backspace) completes the hub, so the save names the cave as the next
-	// quest; a wipe in the cave fails it and the cave is begun again.
+	// quest, and unlocks the flag pile; a wipe in the cave fails it and the cave is begun again.
 	[Fact]
 	public void EventsCompleteQuestsAndAWipeFailsOne()
 	{
@@ -44,6 +44,7 @@ public class OutcomeTests
 		Assert.True(QuestManager.IsQuestComplete("q_desert"));
 		Assert.Equal("q_cave", (string)Save["currentQuest"]);
 		Assert.Equal("q_cave", Quests.activeQuest.name);
+		Assert.True(Object.FindObjectOfType<FrobLootPreference>().isUnlocked);
 
 		foreach (Character c in NetworkManager.staticManager.localCharacterList) c.Killed(c.gameObject);
 		Run.Wait(25f);
