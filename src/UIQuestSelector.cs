@@ -426,7 +426,7 @@ public class UIQuestSelector : MonoBehaviour
         
     private static Utility.NullGuardedAction<TrackingCamera> enableTrackingCamera;
 
-    private void FixedUpdate() {
+    private void Update() {
         if (!isActive) return;
 
         // Scaled by frame time so scroll speed does not depend on frame rate.

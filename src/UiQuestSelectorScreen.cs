@@ -88,7 +88,10 @@ public class UiQuestSelectorScreen : MonoBehaviour, IUiElementContent {
 	public void ScrollSelectorBy(float pScrollAmount) {
 		int previousSelection = Mathf.RoundToInt(m_selections[m_selectionMode]);
 		
-		m_selections[m_selectionMode] += pScrollAmount;
+		// The selection stays within the list it picks from: the missions, or the objectives of the
+		// chosen mission.
+		int count = m_selectionMode == eSelectionMode.Minor ? SafeQuests[Mathf.RoundToInt(m_selections[eSelectionMode.Major])].minorQuests.Count : SafeQuests.Count;
+		m_selections[m_selectionMode] = Mathf.Clamp(m_selections[m_selectionMode] + pScrollAmount, 0.0f, System.Math.Max(0, count - 1));
 		
 		// The text is rebuilt only when the rounded index changes, not on every scroll step.
 		if (previousSelection != Mathf.RoundToInt(m_selections[m_selectionMode])) {
@@ -204,6 +207,7 @@ public class UiQuestSelectorScreen : MonoBehaviour, IUiElementContent {
 	public bool Confirm() {
 		switch (m_selectionMode) {
 			case eSelectionMode.Major:
+				m_selections[eSelectionMode.Minor] = 0.0f;
 				StartCoroutine(Transition(eSelectionMode.Minor));
 				break;
 			
