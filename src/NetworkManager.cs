@@ -271,9 +271,10 @@ public class NetworkManager : MonoBehaviour {
 
 	void OnPlayerConnected(NetworkPlayer player) {
 		connectionCount++;
-		// Indices start at 1 and grow per connection; the decrement on disconnect can hand an
-		// index already in use to the next joiner.
-		GetComponent<NetworkView>().RPC("SetConnectionIndex", player, connectionCount);
+		// Indices start at 1 and grow per connection; unlike the count, they are never handed
+		// back on disconnect, so a joiner never gets an index already in use.
+		_connectionCount++;
+		GetComponent<NetworkView>().RPC("SetConnectionIndex", player, _connectionCount);
 	}
 
 	void OnPlayerDisconnected(NetworkPlayer departingPlayer) {
@@ -441,9 +442,11 @@ public class NetworkManager : MonoBehaviour {
 
     public void PurgeReferencesToAndDestroy (GameObject g)
     {
-		// Removes the object from the first TrackingCamera found, then frees its input slot so
-		// that button can spawn again.
-		FindObjectOfType<TrackingCamera>().RemoveFromTrackedObjects(g.transform);
+		// Removes the object from every TrackingCamera (SpawnPlayer adds it to each main one), then
+		// frees its input slot so that button can spawn again.
+		foreach (TrackingCamera m in FindObjectsOfType<TrackingCamera>()) {
+			m.RemoveFromTrackedObjects(g.transform);
+		}
 		Character c = g.GetComponentInChildren<Character>();
 		if (c) {
 			activeLocalPlayers.Remove(c.localPlayerIndex);

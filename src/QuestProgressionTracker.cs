@@ -27,14 +27,14 @@ public class QuestProgressionTracker : MonoBehaviour
             return;
         }
 
-        // This string is built but never sent; the RPC sends the list itself.
+        // The names go as one space-separated string, which an RPC can carry.
         string questString = string.Empty;
         foreach( string s in completedQuests )
         {
             questString += s + " ";
         }
 
-        GetComponent<NetworkView>().RPC( "ClientQuestDataChunk", RPCMode.Server, NetworkManager.staticManager.myConnectionIndex, player.localPlayerIndex, completedQuests );
+        GetComponent<NetworkView>().RPC( "ClientQuestDataChunk", RPCMode.Server, NetworkManager.staticManager.myConnectionIndex, player.localPlayerIndex, questString );
     }
 
     /// <summary>
