@@ -51,7 +51,7 @@ public partial class LocalizableText {
 			}
 			catch (System.Exception)
 			{
-                Debug.Log("exception processing json\n" + lTextAsset.text);
+                Debug.Log("exception processing json\n" + (lTextAsset ? lTextAsset.text : "no bundled resource for " + pLang));
 				return;
 			}	
 		}

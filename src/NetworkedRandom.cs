@@ -56,12 +56,12 @@ public static class NetworkedRandom {
 		List<int> list = new List<int>();
 		// Keeps redrawing until there are enough distinct values, so the run time grows as qty
 		// nears the range size.
-		do {
+		while (list.Count < qtyToPull) {
 			int i = Next(maxRange - minRange) + minRange;
 			if (list.Contains(i) == false) {
 				list.Add(i);
 			}
-        } while (list.Count < qtyToPull);
+        }
 
 		return list;
 	}
