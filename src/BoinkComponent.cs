@@ -95,8 +95,10 @@ public class BoinkComponent : MonoBehaviour {
     }
 
     public void BoinkOut( bool immediate ) {
-        // Inactive objects ignore both calls, so a hidden object keeps its current state.
-        if(!isActiveAndEnabled) { return; }
+        // Inactive objects ignore the animated calls, so a hidden object keeps its current state.
+        // An immediate one still snaps: Awake makes it before the behaviour counts as active and
+        // enabled.
+        if(!isActiveAndEnabled && !immediate) { return; }
         if(immediate) {
             transitionTime = 0;
             transform.localScale = Vector3.zero;

@@ -134,7 +134,9 @@ namespace UnityEngine
 		{
 			if (b.m_awoken || b.m_destroyed) return;
 			b.m_awoken = true;
+			b.m_inAwake = true;
 			Call(b, "Awake");
+			b.m_inAwake = false;
 			if (b.m_enabled && b.gameObject.activeInHierarchy) Call(b, "OnEnable");
 			if (!sStartPending.Contains(b)) sStartPending.Add(b);
 		}
@@ -249,7 +251,7 @@ namespace UnityEngine
 			if (from is Transform) return;
 			foreach (FieldInfo f in SerializedFields(from.GetType()))
 			{
-				if (f.Name == "m_children" || f.Name == "m_gameObject" || f.Name == "m_awoken" || f.Name == "m_started") continue;
+				if (f.Name == "m_children" || f.Name == "m_gameObject" || f.Name == "m_awoken" || f.Name == "m_inAwake" || f.Name == "m_started") continue;
 				f.SetValue(to, CopyValue(f.GetValue(from), map, f.DeclaringType.Assembly == typeof(Engine).Assembly));
 			}
 		}

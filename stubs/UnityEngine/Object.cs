@@ -166,12 +166,14 @@ namespace UnityEngine
 	{
 		internal bool m_enabled = true;
 		internal bool m_awoken, m_started;
+		/// <summary>True while Awake runs: as in Unity, the behaviour counts as active and enabled only from OnEnable on.</summary>
+		internal bool m_inAwake;
 		public bool enabled
 		{
 			get { return m_enabled; }
 			set { if (value == m_enabled) return; m_enabled = value; Engine.EnabledChanged(this, value); }
 		}
-		public bool isActiveAndEnabled { get { return m_enabled && gameObject != null && gameObject.activeInHierarchy; } }
+		public bool isActiveAndEnabled { get { return m_enabled && !m_inAwake && gameObject != null && gameObject.activeInHierarchy; } }
 	}
 
 	public class MonoBehaviour : Behaviour
