@@ -20,8 +20,7 @@ public class CameraLerper : MonoBehaviour
 
     public void Start()
     {
-        // The view at Start is the origin for every LerpTo and the target of UnLerp; later moves
-        // never update it.
+        // The view LerpTo starts from, and the target of UnLerp; each LerpTo takes the current one.
         m_from.m_position = transform.position;
         m_from.m_size = GetComponent<Camera>().orthographicSize;       
     }
@@ -38,8 +37,8 @@ public class CameraLerper : MonoBehaviour
         CameraData to;
         to.m_position = pDestination.transform.position;
         to.m_size = pDestination.orthographicSize;
-        // Each call starts from the Start view, not the current one, so a second LerpTo jumps back
-        // before moving.
+        m_from.m_position = transform.position;
+        m_from.m_size = GetComponent<Camera>().orthographicSize;
         StartCoroutine(Lerp(m_from, to, pDuration));
     }
 

@@ -123,6 +123,7 @@ public class GoboComponent : MonoBehaviour
             lerpSign = -1.0f;
             this.GetComponent<SpriteRenderer>().sprite = fadeMask;
             isActive = true;
+            stopRequestQueued = false;
         }
         else if (type == eType.loading)
         {

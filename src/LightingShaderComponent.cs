@@ -64,9 +64,9 @@ public class LightingShaderComponent : MonoBehaviour
             
 			int squareRoot = (int)Mathf.Sqrt(defaultLightRadius.Length);
 			
-			// SetPixels throws if the 16 by 16 block runs past the texture edge, as it does for
-			// characters near or off screen.
-			lightMap.SetPixels( (int)location.x, (int)location.y, squareRoot, squareRoot, defaultLightRadius );
+			// The 16 by 16 block is held inside the texture (SetPixels throws past its edge), so
+			// characters near or off screen light the nearest edge.
+			lightMap.SetPixels( Mathf.Clamp((int)location.x, 0, size - squareRoot), Mathf.Clamp((int)location.y, 0, size - squareRoot), squareRoot, squareRoot, defaultLightRadius );
 		}
 		
 		lightMap.Apply();

@@ -31,6 +31,7 @@ public class SoloChromaticAberrationComponent : MonoBehaviour
 
         foreach (var sourceObject in sourceObjects)
         {
+            lSR = sourceObject.GetComponent<SpriteRenderer>();
             for (int i = 0; i < 3; ++i)
             {
                 GameObject lNew = new GameObject(name + "_chromaticChild_" + (eColor)i, lComps);
@@ -38,8 +39,7 @@ public class SoloChromaticAberrationComponent : MonoBehaviour
 
                 SpriteRenderer lNewSR = lNew.GetComponent<SpriteRenderer>();
 
-                // Every copy takes this object's sprite and colour, not the sprite of the child it
-                // sits under.
+                // Each copy takes the sprite and colour of the object it sits under.
                 lNewSR.sprite = lSR.sprite;
                 lNewSR.color = lSR.color;
 

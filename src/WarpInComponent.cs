@@ -74,9 +74,8 @@ public class WarpInComponent : MonoBehaviour {
 	/// </summary>
 	/// <param name="rgbValues">Rgb values.</param>
 	public void SetWarpedInRGB(Color rgbValues) {
-		float oldAlpha = warpedOutColor.a;
+		float oldAlpha = warpedInColor.a;
 		warpedInColor = rgbValues;
-		// Alpha is taken from the warped-out color, which is set to 0 in Start.
 		warpedInColor.a = oldAlpha;
 	}
 	

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -89,8 +90,9 @@ public class EffectsTests
 		Assert.Equal("niceEnding", music.playingClip.name);
 	}
 
-	// Job 20: a boink scales in past full size and settles; the starfield fades to clear as the
-	// barrier opens; the chromatic aberration warms up and shuts down; degradation hides a
+	// Job 20: a boink that starts out is hidden from Awake, scales in past full size and settles;
+	// its gobo, stopped once, still fades out to its dark colour; the starfield fades to clear as
+	// the barrier opens; the chromatic aberration warms up and shuts down; degradation hides a
 	// registered asset's sprites at a low frame rate.
 	[Fact]
 	public void EffectsStoreTheirResults()
@@ -104,6 +106,14 @@ public class EffectsTests
 		Assert.True(boink.transform.localScale.x > 1f);
 		Run.Wait(0.6f);
 		Assert.Equal(Vector3.one, boink.transform.localScale);
+
+		GoboComponent gobo = boink.GetComponent<GoboComponent>();
+		gobo.StartGobo(GoboComponent.eType.loading);
+		gobo.StopGoboOnNextCycle();
+		Run.Wait(1.2f);
+		gobo.StartGobo(GoboComponent.eType.sceneFadeOut);
+		Run.Wait(1f);
+		Assert.Equal(gobo.fadedOutColor, gobo.GetComponent<Renderer>().material.color);
 
 		SpriteRenderer star = GameObject.Find("star").GetComponent<SpriteRenderer>();
 		NetworkManager.staticManager.ToggleBarriers(false);
@@ -148,7 +158,7 @@ public class EffectsTests
 	// Mended TrackingCamera padding and EnhancedUIOnscreenIndicator bounds: a player just past the
 	// right edge counts as off screen, and its indicator is held at the screen edge. A box wholly
 	// on screen, within its size of that edge, counts as on screen (its corners were once tested
-	// a whole size out).
+	// a whole size out). The light map's patch for that player stays inside the texture.
 	[Fact]
 	public void PlayerPastRightEdgeIsOffscreenAndIndicated()
 	{
@@ -164,5 +174,44 @@ public class EffectsTests
 		EnhancedUIOnscreenIndicator indicator = Object.FindObjectsOfType<EnhancedUIOnscreenIndicator>().OrderBy(i => i.transform.position.x).Last();
 		Assert.InRange(indicator.transform.position.x, edge - 1f, edge);
 		Assert.True(TrackingCamera.mainCamera.isOnScreen(new Bounds(new Vector3(edge - 0.75f, main.transform.position.y), Vector3.one)));
+
+		LightingShaderComponent lighting = new GameObject("Lighting", typeof(SpriteRenderer), typeof(LightingShaderComponent)).GetComponent<LightingShaderComponent>();
+		Run.Wait(0.1f);
+		typeof(LightingShaderComponent).GetMethod("Update", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(lighting, null);
+	}
+
+	// Mended art helpers, each built alone: a warp-in after SetWarpedInRGB fades in (the warped-in
+	// alpha is kept); the colour-split copies under a child show the child's sprite; LerpTo moves
+	// on from the current view, not from the view at Start.
+	[Fact]
+	public void ArtHelpersBuiltAloneKeepTheirLooks()
+	{
+		Run.Start();
+		GameObject warp = new GameObject("Warp", typeof(SpriteRenderer), typeof(WarpInComponent));
+		WarpInComponent warper = warp.GetComponent<WarpInComponent>();
+		warper.warpDuration = 1f;
+		GameObject logo = new GameObject("Logo", typeof(SpriteRenderer));
+		logo.GetComponent<SpriteRenderer>().sprite = Scene.Blank(6f, 2f);
+		SpriteRenderer child = Scene.Sprite(new GameObject("Child"), 1f, 1f);
+		child.transform.parent = logo.transform;
+		logo.AddComponent<SoloChromaticAberrationComponent>().m_soloChromaticMaterial = new Material(Shader.Find("Sprites/Default"));
+		CameraLerper lerper = new GameObject("Lerper", typeof(Camera), typeof(CameraLerper)).GetComponent<CameraLerper>();
+		Camera target = new GameObject("Target", typeof(Camera)).GetComponent<Camera>();
+		target.transform.position = new Vector3(20f, 0f, 0f);
+		Run.Wait(0.1f);
+
+		warper.SetWarpedInRGB(Color.red);
+		warper.StartCoroutine(warper.BeginWarp());
+		Run.Wait(0.5f);
+		Assert.InRange(warp.GetComponent<Renderer>().material.color.a, 0.3f, 0.7f);
+
+		Assert.Equal(3, child.transform.childCount);
+		foreach (Transform copy in child.transform)
+			Assert.Same(child.sprite, copy.GetComponent<SpriteRenderer>().sprite);
+
+		lerper.transform.position = new Vector3(10f, 0f, 0f);
+		lerper.LerpTo(target, 1f);
+		Run.Wait(0.25f);
+		Assert.InRange(lerper.transform.position.x, 10f, 20f);
 	}
 }
