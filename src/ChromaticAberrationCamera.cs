@@ -87,6 +87,8 @@ public class ChromaticAberrationCamera : MonoBehaviour
 	
 	void OnPreRender()
 	{
+		if (m_ProjectionTarget == null)
+			return;
 		float h = cam.orthographicSize * 2.0f;
 		
 		// The quad matches the orthographic view; e.g. size 5 at 1920x1080 gives 17.78 x 10.

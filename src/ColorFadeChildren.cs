@@ -31,11 +31,14 @@ public class ColorFadeChildren : MonoBehaviour
         }
     }
 
+    // A new fade stops the one still running, so the two don't both write the alpha.
     public void FadeOut(float pDuration) {
+        StopAllCoroutines();
         StartCoroutine(DoFadeOut(pDuration));
     }
 
     public void FadeIn(float pDuration) {
+        StopAllCoroutines();
         StartCoroutine(DoFadeIn(pDuration));
     }
 

@@ -52,7 +52,7 @@ public class CuedLoopAudio : MonoBehaviour {
 		string[] strings = loopCueAsset.text.Split();
 		foreach (string s in strings) {
 			float newValue = 0f;
-			if (float.TryParse(s,out newValue)) {
+			if (float.TryParse(s, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out newValue)) {
 				cuePoints.Add(Mathf.RoundToInt(newValue));
 			}
 		}

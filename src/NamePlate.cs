@@ -21,11 +21,12 @@ public class NamePlate : MonoBehaviour {
 		owner = transform.parent.GetComponent<Character>();
 
 		// Local player 0 never gets a plate: the component is disabled, so Update and OnGUI don't
-		// run.
+		// run, and the plate stays on its owner, so it goes with it.
 		if (owner.localPlayerIndex == 0)
 		{
 			isHidden = true;
 			this.enabled = false;
+			return;
 		}
 
 		extents = this.GetComponent<WorldSpaceExtents>();

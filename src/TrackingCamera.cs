@@ -96,7 +96,8 @@ public class TrackingCamera : MonoBehaviour {
 
     void Update() {
 
-        if (Input.GetKeyDown(KeyCode.F)) {
+        // The toggle is static, so only the main camera reads the key.
+        if (m_isMainCamera && Input.GetKeyDown(KeyCode.F)) {
             ToggleSplitscreen();
         }
 
@@ -274,9 +275,9 @@ public class TrackingCamera : MonoBehaviour {
             }
         }
 
-        // When every character is a ghost, or nothing is tracked, the camera holds its current
-        // position.
-        if (exclusionList.Count == trackedCharacters.Count) {
+        // When every tracked transform belongs to a ghost, or nothing is tracked, the camera holds
+        // its current position.
+        if (exclusionList.Count == transformsToTrack.Count) {
             return transform.position;
         }
 

@@ -43,9 +43,9 @@ public class TravelEffects : MonoBehaviour {
     void UpdatePop(float pTime)
     {
         popTime -= pTime;
-        // Clamp01 means only the final second of the countdown moves along the curve; the default
-        // -1000 magnitude makes the intensity negative.
-        EffectsHandler.intensity = m_popCurve.Evaluate(Mathf.Clamp01(popTime)) * m_popMagnitude;
+        // The curve is read forward by the time since the pop began; the default -1000 magnitude
+        // makes the intensity negative.
+        EffectsHandler.intensity = m_popCurve.Evaluate(popDuration - popTime) * m_popMagnitude;
     }
 
     public void PlayPopEffect()
