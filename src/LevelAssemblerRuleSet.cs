@@ -201,7 +201,7 @@ public class LevelAssemblerRuleSet : LevelAssemblerRuleSetBase{
 				// about -1..+1. A negative total spawns no tree.
 				treeCount += (int)(averageTreesPerTile * (NetworkedRandom.NextFloat()-0.5f) * (1.0f-varianceFromAverageTreeDensity));
 				
-				while (treeCount > 0)
+				while (treeCount > 0 && tileGrid[x,y])
 				{
 					float xOffset = (x*LevelChunk.safeSize)+(NetworkedRandom.NextFloat()*(float)(LevelChunk.safeSize));
 					
@@ -270,9 +270,9 @@ public class LevelAssemblerRuleSet : LevelAssemblerRuleSetBase{
 			
 			do // This do...while makes sure we don't cheat with 2 elevator shafts overlapping
 			{
-				// Next(extents.x) with column 0 rejected gives columns 1..extents.x-1, so the loop
-				// never ends when extents.x is 1 or less.
-				newX = NetworkedRandom.Next ((int)levelExtents.x);
+				// Next(extents.x+1) with column 0 rejected gives columns 1..extents.x, so the loop
+				// never ends when extents.x is 1 or less and a second shaft is needed.
+				newX = NetworkedRandom.Next ((int)levelExtents.x+1);
 				
 			} while(newX == lastX || newX == 0);
 			

@@ -54,7 +54,7 @@ public class TreeLine : MonoBehaviour {
                 s.color = Color.Lerp(Color.white, m_atmosphereTint, depth);
             }
             g.NullGuard((FakeDepthTint c) => {
-                m_IsForeground = c.m_IsForeground;
+                c.m_IsForeground = m_IsForeground;
             });
             
             float scalar = m_scaleLimit[0] + Random.value * (m_scaleLimit[1] - m_scaleLimit[0]);

@@ -114,6 +114,34 @@ public class LevelTests
 		Assert.Contains(chunks, c => c.transform.position == new Vector3(0f, LevelChunk.safeSize));
 	}
 
+	// Mended narrow level and tree lines: a forest 3 columns wide and 5 floors high once hung
+	// (only column 1 was drawn for a shaft, and a shaft may not take the last one's column), so it
+	// is built on a worker with a time limit; a foreground tree line once took its trees' flag
+	// and never gave them its own.
+	[Fact]
+	public void NarrowForestGetsItsShaftsAndForegroundTrees()
+	{
+		bool built = System.Threading.Tasks.Task.Run(() =>
+		{
+			StartQuest("q_forest", 42, false, () =>
+			{
+				LevelAssemblerRuleSet forest = Object.FindObjectOfType<LevelAssembler>().ruleSetPrefabs[(int)LevelChunk.eTileSet.Forest].GetComponent<LevelAssemblerRuleSet>();
+				forest.levelExtents = new Vector2(2, 4);
+				foreach (TreeLine line in new[] { forest.BottomLeftTiles, forest.MiddleLeftTiles, forest.MiddleFillTiles, forest.MiddleRightTiles }.SelectMany(l => l).SelectMany(c => c.GetComponentsInChildren<TreeLine>(true)))
+				{
+					line.m_IsForeground = true;
+					if (line.m_tree.GetComponent<FakeDepthTint>() == null) line.m_tree.AddComponent<FakeDepthTint>();
+				}
+			});
+			Run.Wait(8f);
+		}).Wait(120000);
+		Assert.True(built, "the level never finished");
+		Assert.Equal(LevelAssembler.eAssemblerState.AssemblyComplete, LevelAssembler.GetRuleSetState());
+		Assert.True(Object.FindObjectsOfType<Elevator>().Length >= 4);
+		Assert.NotEmpty(Object.FindObjectsOfType<FakeDepthTint>());
+		Assert.All(Object.FindObjectsOfType<FakeDepthTint>(), t => Assert.True(t.m_IsForeground));
+	}
+
 	static Dictionary<iVector2, MazeTile> Maze()
 	{
 		Dictionary<iVector2, MazeTile> cells = new Dictionary<iVector2, MazeTile>();
