@@ -200,13 +200,13 @@ public abstract class LevelAssemblerRuleSetBase : MonoBehaviour {
 			}
 		}
 		
-		// The vending machine borrows a non-elite enemy spawn point, so it needs at least one
-		// reachable one.
+		// The vending machine borrows a non-elite enemy spawn point; with no reachable one, no
+		// machine is placed.
 		List<PrefabInstansiator> locationPool = BuildPoolOfQuestSpawnLocations(VariableContent.eContentCategory.NonEliteEnemySpawn);
 		
 		PrefabInstansiator spawnLocation = NetworkedRandom.RandomFrom(locationPool);
 		
-		if (NetworkManager.staticManager)
+		if (NetworkManager.staticManager && spawnLocation)
 		{
 			NetworkManager.InstansiateAsTransient(NetworkManager.staticManager.m_vendingPrefab, spawnLocation.transform.position, Quaternion.identity, 0);
 		}
@@ -230,7 +230,8 @@ public abstract class LevelAssemblerRuleSetBase : MonoBehaviour {
 											&& QuestManager.staticReference.activeQuest.requiredEvents[0] == questEvent;
 		
 		// A short pool is fatal only when this event is the quest's first required event;
-		// otherwise the loop below still runs with the pool as it is.
+		// otherwise the loop below still runs with the pool as it is, and an empty pool spawns
+		// nothing.
 		if (locationPool.Count < requiredTargetQty && varConIsPrimaryEvent)
 		{
 			Debug.LogError("Soft crash - cannot spawn enough: " + questEvent + " (had "+locationPool.Count+", needed " + requiredTargetQty + ")");
@@ -242,7 +243,7 @@ public abstract class LevelAssemblerRuleSetBase : MonoBehaviour {
 			return;
 		}
 		
-		for (int i = 0; i < requiredTargetQty; i++)
+		for (int i = 0; i < requiredTargetQty && locationPool.Count > 0; i++)
 		{
 			PrefabInstansiator spawnLocation = NetworkedRandom.RandomFrom(locationPool);
 			

@@ -142,6 +142,22 @@ public class LevelTests
 		Assert.All(Object.FindObjectsOfType<FakeDepthTint>(), t => Assert.True(t.m_IsForeground));
 	}
 
+	// Mended quest spawns: the cave quest's elites come second, after its treasure; a one-chunk cave
+	// (the entry chunk, which has no enemy spawns) once threw on the empty elite pool.
+	[Fact]
+	public void CaveWithNoEliteSpotStillBuilds()
+	{
+		StartQuest("q_cave", 1, false, () =>
+		{
+			LevelAssemblerRuleSet cave = Object.FindObjectOfType<LevelAssembler>().ruleSetPrefabs[(int)LevelChunk.eTileSet.Cave].GetComponent<LevelAssemblerRuleSet>();
+			cave.levelExtents = Vector2.zero;
+			cave.elevatorPrefab = null;
+		});
+		Run.Wait(6f);
+		Assert.Equal(LevelAssembler.eAssemblerState.AssemblyComplete, LevelAssembler.GetRuleSetState());
+		Assert.NotEmpty(Object.FindObjectsOfType<GameObject>().Where(g => g.name.StartsWith("Treasure")));
+	}
+
 	static Dictionary<iVector2, MazeTile> Maze()
 	{
 		Dictionary<iVector2, MazeTile> cells = new Dictionary<iVector2, MazeTile>();
