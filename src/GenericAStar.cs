@@ -60,10 +60,11 @@ public class GenericAStar<T>
         closedSet = new List<T>();
         closedSet.Add(work);
 
-        do
+        while (work.Equals(pEnd) == false)
         {
             float best = float.MaxValue;
             T chosen = default(T);
+            bool found = false;
             List<T> options = pAdjacency(work);
             foreach (T o in options)
             {
@@ -76,17 +77,17 @@ public class GenericAStar<T>
                 {
                     chosen = o;
                     best = scores[o];
+                    found = true;
                 }
             }
-            path.Add(chosen);
-            // When no unclosed scored neighbour exists, chosen stays default and is appended
-            // before returning the partial path.
-            if (EqualityComparer<T>.Default.Equals(chosen, default(T)))
+            // When no unclosed scored neighbour exists, the partial path is returned as it is.
+            if (!found)
             {
                 return path; // Path never reached goal, return what we have.
             }
+            path.Add(chosen);
             work = chosen;
-        } while (work.Equals(pEnd) == false);
+        }
 
         return path;
     }

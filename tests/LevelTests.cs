@@ -221,4 +221,19 @@ public class LevelTests
 		for (int i = 1; i < path.Count; i++)
 			Assert.Contains(cells[path[i - 1]].exits, e => path[i - 1].x + e.GetIntValue().x == path[i].x && path[i - 1].y + e.GetIntValue().y == path[i].y);
 	}
+
+	// Mended A* walk, on a corridor (1,0)-(0,0)-(0,1) round the origin cell: the walk once took the
+	// origin, default(iVector2), for "no step" and stopped there, walked away from a goal it
+	// started on, and put the origin on a path that found no way.
+	[Fact]
+	public void AStarWalksThroughTheOriginCell()
+	{
+		List<iVector2> corridor = new List<iVector2> { new iVector2(1, 0), new iVector2(0, 0), new iVector2(0, 1) };
+		GenericAStar<iVector2>.GetAdjacent<iVector2> next = c => corridor.FindAll(n => Mathf.Abs(n.x - c.x) + Mathf.Abs(n.y - c.y) == 1);
+		GenericAStar<iVector2>.ScoreHeuristic<iVector2> cost = c => 1f;
+		Assert.Equal(corridor, new GenericAStar<iVector2>().GeneratePath(corridor, corridor[0], corridor[2], next, cost));
+		Assert.Equal(new[] { corridor[2] }, new GenericAStar<iVector2>().GeneratePath(corridor, corridor[2], corridor[2], next, cost));
+		corridor.RemoveAt(1);
+		Assert.Equal(new[] { corridor[0] }, new GenericAStar<iVector2>().GeneratePath(corridor, corridor[0], corridor[1], next, cost));
+	}
 }
