@@ -109,7 +109,7 @@ public class LevelAssemblerRuleSetMaze : LevelAssemblerRuleSetBase
 		int tilesAdded = 0;
 
 		// don't worry bout it
-		float startTime = Time.time;
+		float startTime = Time.realtimeSinceStartup;
 
 		// the branch's first tile, parent of its later tiles
 		GameObject branchRoot = m_parent;
@@ -125,9 +125,9 @@ public class LevelAssemblerRuleSetMaze : LevelAssemblerRuleSetBase
 		do
 		{
 			// yield once a fixed timestep worth of time has been spent building
-			if (Time.time - startTime >= Time.fixedDeltaTime * .95f)
+			if (Time.realtimeSinceStartup - startTime >= Time.fixedDeltaTime * .95f)
 			{
-				startTime = Time.time;
+				startTime = Time.realtimeSinceStartup;
 				yield return wait;
 			}
 

@@ -51,9 +51,15 @@ public class SelectivelyDestructibleBlock : MonoBehaviour {
         else if(m_hint)
         {
             // Restarts the hint fade-in even if it was fading out, reusing the running coroutine
-            // rather than starting a second one.
+            // rather than starting a second one; one that is ending after the fade back to cover
+            // is stopped and started again.
             if(m_state == eState.CoverIdle || m_state == eState.TransitioningToCover)
             {
+                if(m_state == eState.CoverIdle && m_transition != null)
+                {
+                    StopCoroutine(m_transition);
+                    m_transition = null;
+                }
                 m_state = eState.TransitioningToHint;
                 if(m_transition == null)
                 {
