@@ -114,6 +114,50 @@ public class LevelTests
 		Assert.Contains(chunks, c => c.transform.position == new Vector3(0f, LevelChunk.safeSize));
 	}
 
+	// Mended narrow level and tree lines: a forest 3 columns wide and 5 floors high once hung
+	// (only column 1 was drawn for a shaft, and a shaft may not take the last one's column), so it
+	// is built on a worker with a time limit; a foreground tree line once took its trees' flag
+	// and never gave them its own.
+	[Fact]
+	public void NarrowForestGetsItsShaftsAndForegroundTrees()
+	{
+		bool built = System.Threading.Tasks.Task.Run(() =>
+		{
+			StartQuest("q_forest", 42, false, () =>
+			{
+				LevelAssemblerRuleSet forest = Object.FindObjectOfType<LevelAssembler>().ruleSetPrefabs[(int)LevelChunk.eTileSet.Forest].GetComponent<LevelAssemblerRuleSet>();
+				forest.levelExtents = new Vector2(2, 4);
+				foreach (TreeLine line in new[] { forest.BottomLeftTiles, forest.MiddleLeftTiles, forest.MiddleFillTiles, forest.MiddleRightTiles }.SelectMany(l => l).SelectMany(c => c.GetComponentsInChildren<TreeLine>(true)))
+				{
+					line.m_IsForeground = true;
+					if (line.m_tree.GetComponent<FakeDepthTint>() == null) line.m_tree.AddComponent<FakeDepthTint>();
+				}
+			});
+			Run.Wait(8f);
+		}).Wait(120000);
+		Assert.True(built, "the level never finished");
+		Assert.Equal(LevelAssembler.eAssemblerState.AssemblyComplete, LevelAssembler.GetRuleSetState());
+		Assert.True(Object.FindObjectsOfType<Elevator>().Length >= 4);
+		Assert.NotEmpty(Object.FindObjectsOfType<FakeDepthTint>());
+		Assert.All(Object.FindObjectsOfType<FakeDepthTint>(), t => Assert.True(t.m_IsForeground));
+	}
+
+	// Mended quest spawns: the cave quest's elites come second, after its treasure; a one-chunk cave
+	// (the entry chunk, which has no enemy spawns) once threw on the empty elite pool.
+	[Fact]
+	public void CaveWithNoEliteSpotStillBuilds()
+	{
+		StartQuest("q_cave", 1, false, () =>
+		{
+			LevelAssemblerRuleSet cave = Object.FindObjectOfType<LevelAssembler>().ruleSetPrefabs[(int)LevelChunk.eTileSet.Cave].GetComponent<LevelAssemblerRuleSet>();
+			cave.levelExtents = Vector2.zero;
+			cave.elevatorPrefab = null;
+		});
+		Run.Wait(6f);
+		Assert.Equal(LevelAssembler.eAssemblerState.AssemblyComplete, LevelAssembler.GetRuleSetState());
+		Assert.NotEmpty(Object.FindObjectsOfType<GameObject>().Where(g => g.name.StartsWith("Treasure")));
+	}
+
 	static Dictionary<iVector2, MazeTile> Maze()
 	{
 		Dictionary<iVector2, MazeTile> cells = new Dictionary<iVector2, MazeTile>();
@@ -176,5 +220,20 @@ public class LevelTests
 		Assert.Equal(new iVector2(1, 0), path[path.Count - 1]);
 		for (int i = 1; i < path.Count; i++)
 			Assert.Contains(cells[path[i - 1]].exits, e => path[i - 1].x + e.GetIntValue().x == path[i].x && path[i - 1].y + e.GetIntValue().y == path[i].y);
+	}
+
+	// Mended A* walk, on a corridor (1,0)-(0,0)-(0,1) round the origin cell: the walk once took the
+	// origin, default(iVector2), for "no step" and stopped there, walked away from a goal it
+	// started on, and put the origin on a path that found no way.
+	[Fact]
+	public void AStarWalksThroughTheOriginCell()
+	{
+		List<iVector2> corridor = new List<iVector2> { new iVector2(1, 0), new iVector2(0, 0), new iVector2(0, 1) };
+		GenericAStar<iVector2>.GetAdjacent<iVector2> next = c => corridor.FindAll(n => Mathf.Abs(n.x - c.x) + Mathf.Abs(n.y - c.y) == 1);
+		GenericAStar<iVector2>.ScoreHeuristic<iVector2> cost = c => 1f;
+		Assert.Equal(corridor, new GenericAStar<iVector2>().GeneratePath(corridor, corridor[0], corridor[2], next, cost));
+		Assert.Equal(new[] { corridor[2] }, new GenericAStar<iVector2>().GeneratePath(corridor, corridor[2], corridor[2], next, cost));
+		corridor.RemoveAt(1);
+		Assert.Equal(new[] { corridor[0] }, new GenericAStar<iVector2>().GeneratePath(corridor, corridor[0], corridor[1], next, cost));
 	}
 }
