@@ -123,4 +123,19 @@ public class EnemyTests
 		RaycastHit2D hit = Utility.SweptCircleCheck(new Vector2(-16f, 10f), new Vector2(-8f, 10f), 1 << LayerMask.NameToLayer("Default"), 2f);
 		Assert.True(hit.collider == box.GetComponent<BoxCollider2D>());
 	}
+
+	// EnemyFlyer.Start: a flyer that starts at the ceiling snaps up to it. The ray is infinite,
+	// so its fraction is 0, and testing the fraction left the flyer in mid-air.
+	[Fact]
+	public void CeilingFlyerSnapsToTheCeiling()
+	{
+		PlayerTests.Join();
+		GameObject ceiling = new GameObject("TestCeiling");
+		ceiling.transform.position = new Vector3(-12f, 14f, 0f);
+		ceiling.AddComponent<BoxCollider2D>().size = new Vector2(4f, 1f);
+		GameObject flyer = PlayerTests.Spawn("EnemyFlyer", new Vector3(-12f, 10f, 0f));
+		flyer.GetComponent<EnemyFlyer>().startAtCeiling = true;
+		Run.Wait(0.05f);
+		Assert.True(flyer.transform.position.y > 12.5f);
+	}
 }

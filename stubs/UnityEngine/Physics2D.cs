@@ -172,7 +172,7 @@ namespace UnityEngine
 				float t; Vector2 n;
 				Shape2D s = c.GetShape();
 				bool hit = s.circle ? RayCircle(origin, d, range, s.center, s.radius, out t, out n) : RayBox(origin, d, range, s.min, s.max, out t, out n);
-				if (hit) hits.Add(new RaycastHit2D(c, origin + d * t, n, t, (float)(t / (double)range)));
+				if (hit) hits.Add(new RaycastHit2D(c, origin + d * t, n, t, float.IsPositiveInfinity(distance) ? 0f : (float)(t / (double)range)));
 			}
 			return hits.OrderBy(h => h.distance).ToList();
 		}
