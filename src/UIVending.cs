@@ -274,8 +274,9 @@ public class UIVending : MonoBehaviour
     public float GetGunbuckRatio(Loot.eLootTypes type)
     {
         Dictionary<Loot.eLootTypes, uint> noObjectives = new Dictionary<Loot.eLootTypes, uint>();
+        // Every property starts at 0 points, so the projection and the indexer find each key.
+        foreach (Loot.eLootTypes iType in Enum.GetValues(typeof(Loot.eLootTypes))) noObjectives.Add(iType, 0);
         Dictionary<Loot.eLootTypes, float> oldGun = ownerGun.GetProjectedGunProperties(noObjectives);
-        // Used with a missing key, so this indexer relies on the key already being present.
         noObjectives[type]++;
         Dictionary<Loot.eLootTypes, float> newGun = ownerGun.GetProjectedGunProperties(noObjectives);
         float diff = newGun[type] - oldGun[type];
@@ -317,9 +318,9 @@ public class UIVending : MonoBehaviour
     void UpdateAllocatedCurrencies()
     {
         monoCurrencySelector.maximumValue = (int)gunbucks;
-        // The subtraction is unsigned, so if the sliders hold more than gunbucks it wraps to a
-        // very large number rather than going negative.
-        uint moneyRemainder = gunbucks - AllocatedCurrencyTotal();
+        // Nothing remains when the sliders hold more than gunbucks (the unsigned subtraction
+        // would wrap to a very large number).
+        uint moneyRemainder = gunbucks - Math.Min(gunbucks, AllocatedCurrencyTotal());
         monoCurrencySelector.forceCurrentValue(moneyRemainder); // currentValue is readonly in this selector...
 
         Dictionary<Loot.eLootTypes, float> gunProperties = ownerGun.GetProjectedGunProperties(BuildPurchasePrice());

@@ -43,6 +43,14 @@ public class InteractionTests
 		Stick("L_XAxis_1", 1f, 0.25f);
 		Assert.Contains(GUI.LastPassTexts, t => t.StartsWith("unspent: 30"));
 		Assert.True(c.GetComponent<Gun>().GetGunProperties(Loot.eLootTypes.RateOfFire) > rate);
+
+		// A save read back with fewer gunbucks than the sliders hold leaves nothing unspent.
+		UIVending vending = c.GetComponent<UIVending>();
+		vending.SetCurrency(10);
+		Run.Wait(0.1f);
+		Assert.Contains(GUI.LastPassTexts, t => t.StartsWith("unspent: 0"));
+		// One rate-of-fire point on no other spending: sqrt(1) / 2.
+		Assert.Equal(0.5f, vending.GetGunbuckRatio(Loot.eLootTypes.RateOfFire));
 	}
 
 	// Job 12: the crafting panel moves gunbucks from armor piercing to burst, and A builds the gun
