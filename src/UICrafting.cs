@@ -93,7 +93,12 @@ public class UICrafting : MonoBehaviour {
 	}
 
 	public void Init() {
-		// Rebuilt on every bind, so sliders spawned by an earlier Init are not reused here.
+		// Rebuilt on every bind, so sliders spawned by an earlier Init are destroyed here.
+		if(m_spawnedElements != null) {
+			foreach(Transform spawned in m_spawnedElements) {
+				if(spawned != null) { Destroy(spawned.gameObject); }
+			}
+		}
 		m_elementRects = new Dictionary<int, Rect>();
 		m_camera = TrackingCamera.mainCamera.GetComponent<Camera>();
 		m_styleOverride = new GUIStyle(UIGameStatus.activeBodyTextSkin);
@@ -186,7 +191,12 @@ public class UICrafting : MonoBehaviour {
 			if(Mathf.Abs(pAmount) >= m_deadZone) {
 				AdjustSelector(pAmount * m_adjustmentScalar);
 			}
+		}
+	}
 
+	// Button downs last one frame, so they are read once per frame here, not per fixed step.
+	public void Update() {
+		if(IsShowing) {
 			if(Utility.GetPlayerButtonDown("X", m_inputIndex )) {
 				EqualizeSliders();
 			}
@@ -239,8 +249,8 @@ public class UICrafting : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Needs at least five selectables; slider order maps to damage, rate of fire, burst, magazine
-	/// size and accuracy, with recoil fixed at 1.
+	/// Needs at least five selectables; slider order maps to armor piercing, burst, magazine size,
+	/// rate of fire and accuracy, the order of the labels, with damage fixed at 1.
 	/// </summary>
 	public void CraftGun() {
 		if(m_owner == null) { return; }
@@ -250,11 +260,11 @@ public class UICrafting : MonoBehaviour {
 		float gbcount = SaveGame.sInstance.m_saveData["gunbucks"].AsFloat;
 
 		m_owner.RequestGunCreation( 
-			Mathf.RoundToInt(m_selectables[0].GetNormalizedSliderValue() * gbcount), // damage
-			1, // recoil
-			Mathf.RoundToInt(m_selectables[1].GetNormalizedSliderValue() * gbcount), // rate of fire
-			Mathf.RoundToInt(m_selectables[2].GetNormalizedSliderValue() * gbcount), // burst
-			Mathf.RoundToInt(m_selectables[3].GetNormalizedSliderValue() * gbcount), // magazine_size
+			Mathf.RoundToInt(m_selectables[0].GetNormalizedSliderValue() * gbcount), // armor piercing
+			1, // damage
+			Mathf.RoundToInt(m_selectables[1].GetNormalizedSliderValue() * gbcount), // burst
+			Mathf.RoundToInt(m_selectables[2].GetNormalizedSliderValue() * gbcount), // magazine size
+			Mathf.RoundToInt(m_selectables[3].GetNormalizedSliderValue() * gbcount), // rate of fire
 			Mathf.RoundToInt(m_selectables[4].GetNormalizedSliderValue() * gbcount), // accuracy
 			false);
 	}

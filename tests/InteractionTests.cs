@@ -16,6 +16,15 @@ public class InteractionTests
 		Input.SetAxis(axis, 0f); Run.Wait(0.1f);
 	}
 
+	/// <summary>A press at 120 frames a second, down on a frame that runs no fixed step.</summary>
+	static void PressBetweenFixedSteps(string button)
+	{
+		const float kFast = 1f / 120f;
+		while (Time.fixedTime + Time.fixedDeltaTime <= Time.time + kFast + 1e-5f) Engine.Frame(kFast);
+		Input.SetButton(button, true); Engine.Frame(kFast);
+		Input.SetButton(button, false); Engine.Frame(kFast);
+	}
+
 	// Job 11: the vending unlock quest shows the hidden machine; frobbing it opens the vending
 	// screen, and moving the rate-of-fire slider spends gunbucks on a faster gun.
 	[Fact]
@@ -53,8 +62,8 @@ public class InteractionTests
 		Assert.Equal(0.5f, vending.GetGunbuckRatio(Loot.eLootTypes.RateOfFire));
 	}
 
-	// Job 12: the crafting panel moves gunbucks from armor piercing to burst, and A builds the gun
-	// from that split of the save's gunbucks.
+	// Job 12: the crafting panel moves gunbucks from armor piercing to burst, and A (pressed at a
+	// frame rate above the fixed step's) builds the gun from that split of the save's gunbucks.
 	[Fact]
 	public void CraftingBuildsTheGunFromTheAllocation()
 	{
@@ -66,8 +75,23 @@ public class InteractionTests
 		Stick("L_XAxis_1", -1f, 0.5f); // armor piercing's fifth back to the pool
 		Stick("L_YAxis_1", -1f, 0.15f); // down to burst
 		Stick("L_XAxis_1", 1f, 0.5f); // the pool into burst: 20 of 50 gunbucks
-		Run.Press("A_1");
+		PressBetweenFixedSteps("A_1");
 		Assert.Equal(0f, gun.GetGunProperties(Loot.eLootTypes.ArmorPiercing));
 		Assert.Equal(2f, gun.GetGunProperties(Loot.eLootTypes.Burst));
+	}
+
+	// Job 12: a pad that leaves (F12) and drops in again mid-level gets its panel's sliders once.
+	[Fact]
+	public void RejoinedPadGetsThePanelSlidersOnce()
+	{
+		ElevatorTests.StartForestLevel();
+		Run.Press("A_1");
+		Run.Wait(3f);
+		Input.PressKey(KeyCode.F12);
+		Run.Wait(0.1f);
+		Run.Press("A_1");
+		Run.Wait(0.5f);
+		Assert.Single(Scene.Manager.localCharacterList);
+		Assert.Equal(5, UICrafting.sCraftingUiCollection[1].GetComponentsInChildren<UICraftingSlider>(true).Length);
 	}
 }
