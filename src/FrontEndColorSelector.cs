@@ -41,8 +41,8 @@ public class FrontEndColorSelector : MonoBehaviour, IUiElementContent {
     // Use this for initialization
     void Start() {
         m_boink = GetComponent<BoinkComponent>();
-        // Without a BoinkComponent the selector starts in colour selection. TransitionToState,
-        // though, still calls m_boink, so B would fail.
+        // Without a BoinkComponent the selector starts in colour selection, and TransitionToState
+        // skips the bounce.
         state = m_boink == null || !m_boink.startBoinkedOut ? eState.ColorSelection : eState.BoinkedOut;
 
         m_container = GetComponentInChildren<UiElementContainer>();
@@ -114,7 +114,8 @@ public class FrontEndColorSelector : MonoBehaviour, IUiElementContent {
     public void ScrollTo(int pIndex) {
         Debug.LogError("scrolling");
         // Abs after the modulo wraps negative positions too. For example -1 with 4 camos gives
-        // index 1, not 3.
+        // index 1, not 3. With no camos there is nothing to apply.
+        if (m_camoList.Count == 0) return;
         int lIndex = Mathf.Abs(pIndex % m_camoList.Count);
         ApplyCamo(m_camoList[lIndex]);
     }
@@ -124,9 +125,9 @@ public class FrontEndColorSelector : MonoBehaviour, IUiElementContent {
             NetworkManager.staticManager.TitleCloseRequested();
 
         if (state == eState.BoinkedOut && pNewState != eState.BoinkedOut)
-            m_boink.BoinkIn();
+            Utility.NullGuard<BoinkComponent>(this, b => b.BoinkIn());
         else if (state != eState.BoinkedOut && pNewState == eState.BoinkedOut) {
-            m_boink.BoinkOut();
+            Utility.NullGuard<BoinkComponent>(this, b => b.BoinkOut());
             // Leaving the selection resets the preview to the first camo. m_scrollPosition itself
             // is not reset.
             ScrollTo(0);

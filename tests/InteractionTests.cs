@@ -25,6 +25,16 @@ public class InteractionTests
 		Input.SetButton(button, false); Engine.Frame(kFast);
 	}
 
+	/// <summary>The exceptions the engine logs while the action runs.</summary>
+	static System.Collections.Generic.List<string> Exceptions(System.Action action)
+	{
+		var logged = new System.Collections.Generic.List<string>();
+		System.Action<string> sink = Debug.Sink;
+		Debug.Sink = line => { if (line.StartsWith("Exception:")) logged.Add(line); };
+		try { action(); } finally { Debug.Sink = sink; }
+		return logged;
+	}
+
 	// Job 11: the vending unlock quest shows the hidden machine; frobbing it opens the vending
 	// screen, and moving the rate-of-fire slider spends gunbucks on a faster gun.
 	[Fact]
@@ -93,5 +103,25 @@ public class InteractionTests
 		Run.Wait(0.5f);
 		Assert.Single(Scene.Manager.localCharacterList);
 		Assert.Equal(5, UICrafting.sCraftingUiCollection[1].GetComponentsInChildren<UICraftingSlider>(true).Length);
+	}
+
+	// Job 2: a colour selector without a bounce and without camos takes the stick, B and A.
+	[Fact]
+	public void ColorSelectorWithoutBounceOrCamos()
+	{
+		Run.Start();
+		Run.Wait(0.2f);
+		Object.FindObjectOfType<WardrobeManager>().clothingList.RemoveAll(w => w.socket == WearableSocket.eClothingSocket.camo);
+		FrontEndColorSelector selector = Scene.Make("ColorSelector", null, typeof(FrontEndColorSelector)).GetComponent<FrontEndColorSelector>();
+		selector.m_playerIndex = FrontEndColorSelector.ePlayerIndex.Player4;
+		selector.m_camoComponents = new System.Collections.Generic.List<CamoflaugeComponent>();
+		Run.Wait(0.1f);
+		Assert.Empty(Exceptions(() =>
+		{
+			Stick("L_YAxis_4", -1f, 0.5f);
+			Run.Press("B_4");
+			Run.Press("A_4");
+		}));
+		Assert.False(selector.IsReady);
 	}
 }
