@@ -74,7 +74,8 @@ public class CamoflaugeComponent : MonoBehaviour
             return;
         }
         // A new copy on every call, so changing the colour never alters the shared asset passed
-        // in.
+        // in; the previous copy is hidden and never saved, so it is destroyed here.
+        if (m_duplicateMat) Destroy(m_duplicateMat);
         m_duplicateMat = new Material(newCamo);
         m_duplicateMat.color = newColor;
         m_duplicateMat.hideFlags = HideFlags.HideAndDontSave; //hides it from the inspector, and prevents it from being saved with the camera or scene
@@ -121,7 +122,8 @@ public class CamoflaugeComponent : MonoBehaviour
 
     private void OnDestroy()
     {
-        SafeRenderer.materials[m_camoMaterialIndex] = m_originalMat;
-        
+        SafeMaterialList[m_camoMaterialIndex] = m_originalMat;
+        SafeRenderer.materials = SafeMaterialList.ToArray();
+        Destroy(m_duplicateMat);
     }
 }

@@ -89,7 +89,8 @@ public class Frobject : MonoBehaviour, IFrobbable {
         SpriteRenderer[] sprites = GetComponentsInChildren<SpriteRenderer>();
         foreach (SpriteRenderer sr in sprites)
         {
-            sr.enabled = true;
+            // The warp effect's own sprite stays hidden once the warp is over.
+            sr.enabled = sr.GetComponent<WarpInComponent>() == null;
         }
         // Set only after the sprites are shown, so triggers stay ignored until the object is
         // visible.

@@ -71,7 +71,7 @@ public class UILootPreference : MonoBehaviour {
 
         int selectorHeight = (int) owningPanel.extents.height;
 
-        Rect typeSelectorExtents = new Rect(selectorWidth, (owner.localPlayerIndex - 1) * selectorHeight, selectorWidth, selectorHeight);
+        Rect typeSelectorExtents = new Rect(selectorWidth, (owner.localPlayerIndex - 1) * selectorHeight, selectorWidth * 2, selectorHeight);
         typeSelector.SetExtents(typeSelectorExtents);
     }
 

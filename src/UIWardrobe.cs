@@ -120,7 +120,7 @@ public class UIWardrobe : MonoBehaviour {
 			socketSelector.isActive = true;
 		}
 		// An empty list comes back if the WardrobeManager has not started yet.
-		wearablesSelector = new UIElementRangedSelector(wearablesSelectorExtents, "Items", WardrobeManager.GetWearableHandles(chosenSocket));
+		wearablesSelector = new UIElementRangedSelector(wearableBox ? wearableBox.GetTextBounds() : wearablesSelectorExtents, "Items", WardrobeManager.GetWearableHandles(chosenSocket));
 		// Boxes are created lazily and only when a prefab is assigned; without one the selectors
 		// fall back to plain rects.
 		if(!socketBox && UIBoxPrefab) {

@@ -64,7 +64,8 @@ public class WardrobePickup : Frobject {
 		if(m_wearable.socket == WearableSocket.eClothingSocket.camo) {
 			toPopOff = character.m_currentCamo;
 		} else {
-			toPopOff = socket.GetComponentInChildren< Wearable >();
+			// Without the socket nothing is dropped, and Wear warns of it.
+			toPopOff = socket ? socket.GetComponentInChildren< Wearable >() : null;
 		}
 		if(toPopOff != null) {
 			string popoffHandle = toPopOff.handle;
