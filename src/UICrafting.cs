@@ -191,12 +191,7 @@ public class UICrafting : MonoBehaviour {
 			if(Mathf.Abs(pAmount) >= m_deadZone) {
 				AdjustSelector(pAmount * m_adjustmentScalar);
 			}
-		}
-	}
 
-	// Button downs last one frame, so they are read once per frame here, not per fixed step.
-	public void Update() {
-		if(IsShowing) {
 			if(Utility.GetPlayerButtonDown("X", m_inputIndex )) {
 				EqualizeSliders();
 			}

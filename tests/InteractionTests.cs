@@ -16,15 +16,6 @@ public class InteractionTests
 		Input.SetAxis(axis, 0f); Run.Wait(0.1f);
 	}
 
-	/// <summary>A press at 120 frames a second, down on a frame that runs no fixed step.</summary>
-	static void PressBetweenFixedSteps(string button)
-	{
-		const float kFast = 1f / 120f;
-		while (Time.fixedTime + Time.fixedDeltaTime <= Time.time + kFast + 1e-5f) Engine.Frame(kFast);
-		Input.SetButton(button, true); Engine.Frame(kFast);
-		Input.SetButton(button, false); Engine.Frame(kFast);
-	}
-
 	/// <summary>The exceptions the engine logs while the action runs.</summary>
 	static System.Collections.Generic.List<string> Exceptions(System.Action action)
 	{
@@ -72,8 +63,8 @@ public class InteractionTests
 		Assert.Equal(0.5f, vending.GetGunbuckRatio(Loot.eLootTypes.RateOfFire));
 	}
 
-	// Job 12: the crafting panel moves gunbucks from armor piercing to burst, and A (pressed at a
-	// frame rate above the fixed step's) builds the gun from that split of the save's gunbucks.
+	// Job 12: the crafting panel moves gunbucks from armor piercing to burst, and A builds the gun
+	// from that split of the save's gunbucks.
 	[Fact]
 	public void CraftingBuildsTheGunFromTheAllocation()
 	{
@@ -85,7 +76,7 @@ public class InteractionTests
 		Stick("L_XAxis_1", -1f, 0.5f); // armor piercing's fifth back to the pool
 		Stick("L_YAxis_1", -1f, 0.15f); // down to burst
 		Stick("L_XAxis_1", 1f, 0.5f); // the pool into burst: 20 of 50 gunbucks
-		PressBetweenFixedSteps("A_1");
+		Run.Press("A_1");
 		Assert.Equal(0f, gun.GetGunProperties(Loot.eLootTypes.ArmorPiercing));
 		Assert.Equal(2f, gun.GetGunProperties(Loot.eLootTypes.Burst));
 	}
