@@ -16,6 +16,16 @@ public class InteractionTests
 		Input.SetAxis(axis, 0f); Run.Wait(0.1f);
 	}
 
+	/// <summary>The exceptions the engine logs while the action runs.</summary>
+	static System.Collections.Generic.List<string> Exceptions(System.Action action)
+	{
+		var logged = new System.Collections.Generic.List<string>();
+		System.Action<string> sink = Debug.Sink;
+		Debug.Sink = line => { if (line.StartsWith("Exception:")) logged.Add(line); };
+		try { action(); } finally { Debug.Sink = sink; }
+		return logged;
+	}
+
 	// Job 11: the vending unlock quest shows the hidden machine; frobbing it opens the vending
 	// screen, and moving the rate-of-fire slider spends gunbucks on a faster gun.
 	[Fact]
@@ -43,6 +53,14 @@ public class InteractionTests
 		Stick("L_XAxis_1", 1f, 0.25f);
 		Assert.Contains(GUI.LastPassTexts, t => t.StartsWith("unspent: 30"));
 		Assert.True(c.GetComponent<Gun>().GetGunProperties(Loot.eLootTypes.RateOfFire) > rate);
+
+		// A save read back with fewer gunbucks than the sliders hold leaves nothing unspent.
+		UIVending vending = c.GetComponent<UIVending>();
+		vending.SetCurrency(10);
+		Run.Wait(0.1f);
+		Assert.Contains(GUI.LastPassTexts, t => t.StartsWith("unspent: 0"));
+		// One rate-of-fire point on no other spending: sqrt(1) / 2.
+		Assert.Equal(0.5f, vending.GetGunbuckRatio(Loot.eLootTypes.RateOfFire));
 	}
 
 	// Job 12: the crafting panel moves gunbucks from armor piercing to burst, and A builds the gun
@@ -61,5 +79,40 @@ public class InteractionTests
 		Run.Press("A_1");
 		Assert.Equal(0f, gun.GetGunProperties(Loot.eLootTypes.ArmorPiercing));
 		Assert.Equal(2f, gun.GetGunProperties(Loot.eLootTypes.Burst));
+	}
+
+	// Job 12: a pad that leaves (F12) and drops in again mid-level gets its panel's sliders once.
+	[Fact]
+	public void RejoinedPadGetsThePanelSlidersOnce()
+	{
+		ElevatorTests.StartForestLevel();
+		Run.Press("A_1");
+		Run.Wait(3f);
+		Input.PressKey(KeyCode.F12);
+		Run.Wait(0.1f);
+		Run.Press("A_1");
+		Run.Wait(0.5f);
+		Assert.Single(Scene.Manager.localCharacterList);
+		Assert.Equal(5, UICrafting.sCraftingUiCollection[1].GetComponentsInChildren<UICraftingSlider>(true).Length);
+	}
+
+	// Job 2: a colour selector without a bounce and without camos takes the stick, B and A.
+	[Fact]
+	public void ColorSelectorWithoutBounceOrCamos()
+	{
+		Run.Start();
+		Run.Wait(0.2f);
+		Object.FindObjectOfType<WardrobeManager>().clothingList.RemoveAll(w => w.socket == WearableSocket.eClothingSocket.camo);
+		FrontEndColorSelector selector = Scene.Make("ColorSelector", null, typeof(FrontEndColorSelector)).GetComponent<FrontEndColorSelector>();
+		selector.m_playerIndex = FrontEndColorSelector.ePlayerIndex.Player4;
+		selector.m_camoComponents = new System.Collections.Generic.List<CamoflaugeComponent>();
+		Run.Wait(0.1f);
+		Assert.Empty(Exceptions(() =>
+		{
+			Stick("L_YAxis_4", -1f, 0.5f);
+			Run.Press("B_4");
+			Run.Press("A_4");
+		}));
+		Assert.False(selector.IsReady);
 	}
 }
