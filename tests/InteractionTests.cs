@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -17,9 +18,9 @@ public class InteractionTests
 	}
 
 	/// <summary>The exceptions the engine logs while the action runs.</summary>
-	static System.Collections.Generic.List<string> Exceptions(System.Action action)
+	static List<string> Exceptions(System.Action action)
 	{
-		var logged = new System.Collections.Generic.List<string>();
+		var logged = new List<string>();
 		System.Action<string> sink = Debug.Sink;
 		Debug.Sink = line => { if (line.StartsWith("Exception:")) logged.Add(line); };
 		try { action(); } finally { Debug.Sink = sink; }
@@ -105,7 +106,7 @@ public class InteractionTests
 		Object.FindObjectOfType<WardrobeManager>().clothingList.RemoveAll(w => w.socket == WearableSocket.eClothingSocket.camo);
 		FrontEndColorSelector selector = Scene.Make("ColorSelector", null, typeof(FrontEndColorSelector)).GetComponent<FrontEndColorSelector>();
 		selector.m_playerIndex = FrontEndColorSelector.ePlayerIndex.Player4;
-		selector.m_camoComponents = new System.Collections.Generic.List<CamoflaugeComponent>();
+		selector.m_camoComponents = new List<CamoflaugeComponent>();
 		Run.Wait(0.1f);
 		Assert.Empty(Exceptions(() =>
 		{
