@@ -301,15 +301,15 @@ public static class Utility {
 	/// <param name="layerMask">The layermask to use</param>
 	/// <param name="radius">Radius.</param>
 	public static RaycastHit2D SweptCircleCheck(Vector2 source, Vector2 destination, int layerMask, float radius) {
-		Vector2 donkey = (destination - source).normalized;
+		Vector2 direction = (destination - source).normalized;
 		// The side lines are offset by radius, and the middle line is extended by radius at both
 		// ends.
-		Vector2 lineSourceForward = source + (Vector2)(Quaternion.Euler(0,0,90) * donkey) * radius;
-		Vector2 lineDestinationForward = destination + (Vector2)(Quaternion.Euler(0,0,90) * donkey) * radius;
-		Vector2 lineSourceMiddle = source - (donkey) * radius;
-		Vector2 lineDestinationMiddle = destination + (donkey) * radius;
-		Vector2 lineSourceReverse = source + (Vector2)(Quaternion.Euler(0,0,-90) * donkey) * radius;
-		Vector2 lineDestinationReverse = destination + (Vector2)(Quaternion.Euler(0,0,-90) * donkey) * radius;
+		Vector2 lineSourceForward = source + (Vector2)(Quaternion.Euler(0,0,90) * direction) * radius;
+		Vector2 lineDestinationForward = destination + (Vector2)(Quaternion.Euler(0,0,90) * direction) * radius;
+		Vector2 lineSourceMiddle = source - (direction) * radius;
+		Vector2 lineDestinationMiddle = destination + (direction) * radius;
+		Vector2 lineSourceReverse = source + (Vector2)(Quaternion.Euler(0,0,-90) * direction) * radius;
+		Vector2 lineDestinationReverse = destination + (Vector2)(Quaternion.Euler(0,0,-90) * direction) * radius;
 		
 		List<RaycastHit2D> results = new List<RaycastHit2D>();
 		
