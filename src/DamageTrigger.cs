@@ -124,11 +124,11 @@ public class DamageTrigger : MonoBehaviour
     /// </summary>
     private void OnTriggerEnter2D(Collider2D other)
     {
-        DamagableComponent won = other.GetComponent<DamagableComponent>() as DamagableComponent;
+        DamagableComponent damagable = other.GetComponent<DamagableComponent>() as DamagableComponent;
 
-        if (won && !this.touchers.Contains(won))
+        if (damagable && !this.touchers.Contains(damagable))
         {
-            this.touchers.Add(won);
+            this.touchers.Add(damagable);
         }
     }
 
