@@ -32,7 +32,7 @@ public class DamageFlash : MonoBehaviour
 
     private void Start()
     {
-        ownerAsCharacter = GetComponent<Character>() as Character;
+        ownerAsCharacter = GetComponent<Character>();
     }
 
     private void Update()

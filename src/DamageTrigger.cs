@@ -97,7 +97,7 @@ public class DamageTrigger : MonoBehaviour
         // If neither collider is present, overlaps stays null and this loop throws.
         foreach (Collider2D c in overlaps)
         {
-            DamagableComponent damagable = c.GetComponent<DamagableComponent>() as DamagableComponent;
+            DamagableComponent damagable = c.GetComponent<DamagableComponent>();
             if (damagable)
             {
                 // A target with several colliders in the area is damaged only once per call.
@@ -124,7 +124,7 @@ public class DamageTrigger : MonoBehaviour
     /// </summary>
     private void OnTriggerEnter2D(Collider2D other)
     {
-        DamagableComponent damagable = other.GetComponent<DamagableComponent>() as DamagableComponent;
+        DamagableComponent damagable = other.GetComponent<DamagableComponent>();
 
         if (damagable && !this.touchers.Contains(damagable))
         {

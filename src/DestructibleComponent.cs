@@ -57,7 +57,7 @@ public class DestructibleComponent : MonoBehaviour, IDamagable
         // Special case to support breaking apart the 8x8 towers w/ extra pieces.
         foreach (Transform child in this.transform)
         {
-            DestructibleComponent dc = child.GetComponent<DestructibleComponent>() as DestructibleComponent;
+            DestructibleComponent dc = child.GetComponent<DestructibleComponent>();
             if (dc)
                 dc.Killed(pKiller, true);
         }

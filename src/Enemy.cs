@@ -260,7 +260,7 @@ public class Enemy : MonoBehaviour,IDamagable {
 		}
 		else if( o.transform.parent )
 		{
-			Character parentCharacter = (Character)o.transform.parent.GetComponent<Character>();
+			Character parentCharacter = o.transform.parent.GetComponent<Character>();
 			if ( parentCharacter && 
 				!parentCharacter.isGhost && 
 				!o.transform.parent.GetComponent<CharacterMovement>().isElevatorPassenger )

@@ -73,7 +73,7 @@ public class HealthMonitor : MonoBehaviour
         int startIndex = (int)Mathf.Clamp(observed.GetHealth() - amount, 0, indicators.Count);
         float endIndex = Mathf.Clamp(observed.GetHealth(), 0, indicators.Count);
 
-        for (int i = (int)startIndex; i < (int)endIndex; i++) // explicit cast can be tossed when healthvalue is always an int
+        for (int i = startIndex; i < (int)endIndex; i++) // explicit cast can be tossed when healthvalue is always an int
         {
             indicators[i].GetComponent<BoinkComponent>().BoinkIn();
         }

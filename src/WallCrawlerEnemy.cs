@@ -126,7 +126,7 @@ public class WallCrawlerEnemy : Enemy {
 		// The floor probe has priority 10 and no turn; hitting the floor keeps walking straight.
 		CreateProbe(transform.position, -transform.up, 10, ProbeInfo.eTurnDirection.None);
 		Vector2 frontalProbeDir = (Vector2)(m_isWalkDirectionLeft ? -transform.right : transform.right);
-		ProbeInfo.eTurnDirection frontalTurn = (ProbeInfo.eTurnDirection)(m_isWalkDirectionLeft ? ProbeInfo.eTurnDirection.Clockwise : ProbeInfo.eTurnDirection.CounterClockwise);
+		ProbeInfo.eTurnDirection frontalTurn = m_isWalkDirectionLeft ? ProbeInfo.eTurnDirection.Clockwise : ProbeInfo.eTurnDirection.CounterClockwise;
 		// The frontal probe is half-length, outranks the floor and turns the crawler up onto a wall
 		// ahead.
 		CreateProbe(transform.position, frontalProbeDir, 20, frontalTurn, m_probeLength/2);
