@@ -326,9 +326,9 @@ public class CharacterMovement : MonoBehaviour {
 				if (h == 0.0f) {
 					newArmRotation = 90 * Utility.Sign(v);
 				} else {
-					// 57.29578 converts radians to degrees; e.g. h 0.5, v 0.5 with positive scale
-					// gives 45. The scale sign mirrors the angle when the sprite is flipped.
-					newArmRotation = (Mathf.Atan(v / h * Utility.Sign(transform.localScale.x)) * 57.29578f);
+					// Mathf.Rad2Deg converts radians to degrees; e.g. h 0.5, v 0.5 with positive
+					// scale gives 45. The scale sign mirrors the angle when the sprite is flipped.
+					newArmRotation = (Mathf.Atan(v / h * Utility.Sign(transform.localScale.x)) * Mathf.Rad2Deg);
 				}
 		    }
 		    weaponArm.transform.eulerAngles = new Vector3(0.0f, 0.0f, newArmRotation);
