@@ -6,13 +6,13 @@ public class GeneralRPC : MonoBehaviour
 	private void DestroySelf()
 	{
 		// Destruction happens at the end of the current frame.
-		Object.Destroy(base.gameObject);
+		Object.Destroy(gameObject);
 	}
 
 	[RPC]
 	private void Disable()
 	{
 		// Object stays in the scene, only inactive.
-		base.gameObject.SetActive(value: false);
+		gameObject.SetActive(false);
 	}
 }
