@@ -614,11 +614,11 @@ public class QuestManager : MonoBehaviour
     {
         // Compared with a squared length, so characters farther than 5 units are pulled to 5 units
         // from the camera.
-        float fourSQ = 5.0f * 5.0f;
+        float fiveSQ = 5.0f * 5.0f;
         foreach (Character c in NetworkManager.staticManager.localCharacterList)
         {
             Vector2 delta = c.rootRigidbody2D.transform.position - TrackingCamera.mainCamera.transform.position;
-            if (delta.sqrMagnitude > fourSQ)
+            if (delta.sqrMagnitude > fiveSQ)
             {
                 c.rootRigidbody2D.transform.position = (Vector2)TrackingCamera.mainCamera.transform.position + delta.normalized * 5.0f;
             }
