@@ -161,14 +161,14 @@ public class ThoughtBubbleMesh : MonoBehaviour
 
         centerVerts.Add(new Vector2(m_Dimensions.x / 2 - (m_radius / 2), -m_Dimensions.y / 2 + m_radius / 2));
 
-        for (float xPos = -m_Dimensions.y / 2 + (m_radius / 2); xPos <= m_Dimensions.y / 2 - (m_radius / 2); xPos += m_radius)
+        for (float yPos = -m_Dimensions.y / 2 + (m_radius / 2); yPos <= m_Dimensions.y / 2 - (m_radius / 2); yPos += m_radius)
         {
-            centerVerts.Add(new Vector2(-m_Dimensions.x / 2 + m_radius / 2, xPos));
+            centerVerts.Add(new Vector2(-m_Dimensions.x / 2 + m_radius / 2, yPos));
         }
 
-        for (float xPos = -m_Dimensions.y / 2 + (m_radius / 2); xPos <= m_Dimensions.y / 2 - (m_radius / 2); xPos += m_radius)
+        for (float yPos = -m_Dimensions.y / 2 + (m_radius / 2); yPos <= m_Dimensions.y / 2 - (m_radius / 2); yPos += m_radius)
         {
-            centerVerts.Add(new Vector2(m_Dimensions.x / 2 - m_radius / 2, xPos));
+            centerVerts.Add(new Vector2(m_Dimensions.x / 2 - m_radius / 2, yPos));
         }
 
         foreach (var vert in centerVerts)
