@@ -181,8 +181,8 @@ public class ThoughtBubbleMesh : MonoBehaviour
             for (float radian = 0; radian <= Mathf.PI * 2; radian += radians)
             {
                 verts.Add(Vector2.zero + vert);
-                verts.Add((Vector2)VertFromRadian(radian - radians, circleRadius) + vert);
-                verts.Add((Vector2)VertFromRadian(radian, circleRadius) + vert);
+                verts.Add(VertFromRadian(radian - radians, circleRadius) + vert);
+                verts.Add(VertFromRadian(radian, circleRadius) + vert);
 
                 tris.Add(verts.Count() - 3);
                 tris.Add(verts.Count() - 2);
