@@ -191,15 +191,13 @@ public class ThoughtBubbleMesh : MonoBehaviour
         }
 
         // These four corners are both the box fill and the base for the inset shape below.
-        var boxUVs = new List<Vector2>()
+        var square = new List<Vector2>()
         {
             new Vector3(-m_Dimensions.x / 2, -m_Dimensions.y / 2, -0.01f),
             new Vector3(m_Dimensions.x / 2, -m_Dimensions.y / 2, -0.01f),
             new Vector3(m_Dimensions.x / 2, m_Dimensions.y / 2, -0.01f),
             new Vector3(-m_Dimensions.x / 2, m_Dimensions.y / 2, -0.01f)
         };
-
-        var square = boxUVs;
 
         foreach (var v in square)
             verts.Add(v);
