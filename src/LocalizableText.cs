@@ -83,9 +83,7 @@ public partial class LocalizableText {
 	{
 		// Builds Personal/Gunbuds/localization/<Language>.json, for example
 		// ".../Gunbuds/localization/English.json".
-		string lFilePath = string.Format("{0}{1}{2}{1}{3}{1}{4}.json", System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), Path.DirectorySeparatorChar, "Gunbuds", sLocPath, pLang.ToString());
-
-		return lFilePath;
+		return string.Format("{0}{1}{2}{1}{3}{1}{4}.json", System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), Path.DirectorySeparatorChar, "Gunbuds", sLocPath, pLang.ToString());
 	}    
 
 	public static string GetLocalizedText(string key)

@@ -19,13 +19,11 @@ public static class NetworkedRandom {
 	}
 
 	public static float NextFloat() {
-		float f = 0;
 		// Returns 0 before Initialize, so draws made before a seed is set are not random.
 		if (masterRandom == null) {
 			return 0;
 		}
-		f = (float)masterRandom.NextDouble();
-		return f;
+		return (float)masterRandom.NextDouble();
 	}
 
 	public static int Next(int max) {

@@ -291,15 +291,13 @@ public class ThoughtBubbleMesh : MonoBehaviour
             newUVs.Add(new Vector2(vert.x, vert.y));
         }
 
-        var toReturn = new FrameData()
+        return new FrameData()
         {
             verts = verts.ToArray(),
             tris = tris.ToArray(),
             tris2 = tris2.ToArray(),
             uvs = newUVs.ToArray()
         };
-
-        return toReturn;
     }
 
     private Vector2 VertFromRadian(float pRadians, float pRadius)

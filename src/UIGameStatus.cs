@@ -217,8 +217,7 @@ public class UIGameStatus : MonoBehaviour {
         p.alertText = string.Empty;   
     }
     Rect ComputePlayerPanelExtents(int playerIndex) {
-        Rect result = new Rect(0, (playerIndex - 1) * selectorHeight, selectorWidth, selectorHeight);
-        return result;
+        return new Rect(0, (playerIndex - 1) * selectorHeight, selectorWidth, selectorHeight);
     }
 	void _OnGUI () {
     }
