@@ -257,7 +257,7 @@ public class NetworkManager : MonoBehaviour {
 	public void GenerateLevel() {
 		// Random.value lies in 0 to 1, so the seed spans 0 to int.MaxValue; 0.5 gives about
 		// 1073741823.
-		int seed = (int)(Random.value * 2147483647);
+		int seed = (int)(Random.value * int.MaxValue);
 		if (DEBUG_seedOverrideActive) {
 			seed = DEBUG_seedOverride;
 		}
