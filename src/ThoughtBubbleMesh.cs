@@ -161,14 +161,14 @@ public class ThoughtBubbleMesh : MonoBehaviour
 
         centerVerts.Add(new Vector2(m_Dimensions.x / 2 - (m_radius / 2), -m_Dimensions.y / 2 + m_radius / 2));
 
-        for (float xPos = -m_Dimensions.y / 2 + (m_radius / 2); xPos <= m_Dimensions.y / 2 - (m_radius / 2); xPos += m_radius)
+        for (float yPos = -m_Dimensions.y / 2 + (m_radius / 2); yPos <= m_Dimensions.y / 2 - (m_radius / 2); yPos += m_radius)
         {
-            centerVerts.Add(new Vector2(-m_Dimensions.x / 2 + m_radius / 2, xPos));
+            centerVerts.Add(new Vector2(-m_Dimensions.x / 2 + m_radius / 2, yPos));
         }
 
-        for (float xPos = -m_Dimensions.y / 2 + (m_radius / 2); xPos <= m_Dimensions.y / 2 - (m_radius / 2); xPos += m_radius)
+        for (float yPos = -m_Dimensions.y / 2 + (m_radius / 2); yPos <= m_Dimensions.y / 2 - (m_radius / 2); yPos += m_radius)
         {
-            centerVerts.Add(new Vector2(m_Dimensions.x / 2 - m_radius / 2, xPos));
+            centerVerts.Add(new Vector2(m_Dimensions.x / 2 - m_radius / 2, yPos));
         }
 
         foreach (var vert in centerVerts)
@@ -181,8 +181,8 @@ public class ThoughtBubbleMesh : MonoBehaviour
             for (float radian = 0; radian <= Mathf.PI * 2; radian += radians)
             {
                 verts.Add(Vector2.zero + vert);
-                verts.Add((Vector2)VertFromRadian(radian - radians, circleRadius) + vert);
-                verts.Add((Vector2)VertFromRadian(radian, circleRadius) + vert);
+                verts.Add(VertFromRadian(radian - radians, circleRadius) + vert);
+                verts.Add(VertFromRadian(radian, circleRadius) + vert);
 
                 tris.Add(verts.Count() - 3);
                 tris.Add(verts.Count() - 2);
@@ -191,15 +191,13 @@ public class ThoughtBubbleMesh : MonoBehaviour
         }
 
         // These four corners are both the box fill and the base for the inset shape below.
-        var boxUVs = new List<Vector2>()
+        var square = new List<Vector2>()
         {
             new Vector3(-m_Dimensions.x / 2, -m_Dimensions.y / 2, -0.01f),
             new Vector3(m_Dimensions.x / 2, -m_Dimensions.y / 2, -0.01f),
             new Vector3(m_Dimensions.x / 2, m_Dimensions.y / 2, -0.01f),
             new Vector3(-m_Dimensions.x / 2, m_Dimensions.y / 2, -0.01f)
         };
-
-        var square = boxUVs;
 
         foreach (var v in square)
             verts.Add(v);
@@ -293,15 +291,13 @@ public class ThoughtBubbleMesh : MonoBehaviour
             newUVs.Add(new Vector2(vert.x, vert.y));
         }
 
-        var toReturn = new FrameData()
+        return new FrameData()
         {
             verts = verts.ToArray(),
             tris = tris.ToArray(),
             tris2 = tris2.ToArray(),
             uvs = newUVs.ToArray()
         };
-
-        return toReturn;
     }
 
     private Vector2 VertFromRadian(float pRadians, float pRadius)
