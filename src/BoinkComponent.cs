@@ -13,9 +13,6 @@ public class BoinkComponent : MonoBehaviour {
         BoinkingOut
     }
 
-    public const eBoinkState State_None = eBoinkState.Idle;
-    public static class eState { public const eBoinkState in_ = eBoinkState.Idle; }
-
     public eBoinkState state { get; private set; }
     public float transitionDuration = 0.5f;
 

@@ -445,12 +445,12 @@ public class CharacterMovement : MonoBehaviour {
 		else if (!isElevatorPassenger && owner.touchingElevator)
 		{
 			// A squared scale under 0.01 means the hint is hidden. It is shown or hidden only when
-			// its state is State_None.
-			if (owner.touchingElevator.state == Elevator.eElevatorState.WaitingForPassengers && m_frobHint.transform.localScale.sqrMagnitude < 0.01f && m_frobHint.state == BoinkComponent.State_None)
+			// its state is Idle.
+			if (owner.touchingElevator.state == Elevator.eElevatorState.WaitingForPassengers && m_frobHint.transform.localScale.sqrMagnitude < 0.01f && m_frobHint.state == BoinkComponent.eBoinkState.Idle)
 			{
 				m_frobHint.BoinkIn();
 			}
-			else if (owner.touchingElevator.state != Elevator.eElevatorState.WaitingForPassengers && m_frobHint.transform.localScale.sqrMagnitude > 0.01f && m_frobHint.state == BoinkComponent.State_None)
+			else if (owner.touchingElevator.state != Elevator.eElevatorState.WaitingForPassengers && m_frobHint.transform.localScale.sqrMagnitude > 0.01f && m_frobHint.state == BoinkComponent.eBoinkState.Idle)
 			{
 				m_frobHint.BoinkOut();
 			}
@@ -466,7 +466,7 @@ public class CharacterMovement : MonoBehaviour {
 		}
 		else if (m_frobHint.transform.localScale.sqrMagnitude > 0.01f)
 		{
-			if (m_frobHint.state == BoinkComponent.State_None)
+			if (m_frobHint.state == BoinkComponent.eBoinkState.Idle)
 			{
 				m_frobHint.BoinkOut();
 			}

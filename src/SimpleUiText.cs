@@ -34,7 +34,7 @@ public class SimpleUiText : MonoBehaviour {
             if(boinker)
             {
                 if(boinker.transform.localScale.sqrMagnitude <= 0f
-                   || boinker.state != BoinkComponent.eState.in_)
+                   || boinker.state != BoinkComponent.eBoinkState.Idle)
                 {
                     return;
                 }
