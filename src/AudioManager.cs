@@ -14,9 +14,7 @@ public class AudioManager : MonoBehaviour
         None,
         TitleScreen,
         NiceEnding,
-        MeanEnding,
-        ChillEnd = NiceEnding,
-        MeanEnd = MeanEnding
+        MeanEnding
     }
     
     enum eSettingMask

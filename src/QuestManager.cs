@@ -425,7 +425,7 @@ public class QuestManager : MonoBehaviour
 
     public void ShowCredits()
     {
-        AudioManager.eMusicState state = m_useMeanEnding ? AudioManager.eMusicState.MeanEnd : AudioManager.eMusicState.ChillEnd;
+        AudioManager.eMusicState state = m_useMeanEnding ? AudioManager.eMusicState.MeanEnding : AudioManager.eMusicState.NiceEnding;
         AudioManager.sInstance.SetMusicState(state);
 
         TrackingCamera.mainCamera.GetComponent<Camera>().enabled = false;
