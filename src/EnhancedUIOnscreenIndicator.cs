@@ -58,11 +58,11 @@ public class EnhancedUIOnscreenIndicator : MonoBehaviour {
 		float leftBound = upperLeftVec.x + sr.sprite.bounds.size.x/2;
 		float rightBound = lowerRightVec.x - sr.sprite.bounds.size.x/2;
 
-		float upperBound = lowerRightVec.y + sr.sprite.bounds.size.y/2;
-		float lowerBound = upperLeftVec.y - sr.sprite.bounds.size.y/2;
+		float lowerBound = lowerRightVec.y + sr.sprite.bounds.size.y/2;
+		float upperBound = upperLeftVec.y - sr.sprite.bounds.size.y/2;
 
 		Vector2 trueLoc = new Vector2(Mathf.Clamp(transform.position.x, leftBound, rightBound),
-		                              Mathf.Clamp(transform.position.y, upperBound, lowerBound));
+		                              Mathf.Clamp(transform.position.y, lowerBound, upperBound));
 
 		transform.position = trueLoc;
 	}

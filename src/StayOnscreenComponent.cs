@@ -182,11 +182,9 @@ public partial class StayOnscreenComponent : MonoBehaviour
         // the whole sprite inside. Sprite.bounds ignores the transform's scale.
         float lLeftBound = lTopLeft.x + sr.sprite.bounds.size.x / 2;
         float lRightBound = lBottomRight.x - sr.sprite.bounds.size.x / 2;
-        // Named the reverse way: lTopBound is the lower clamp limit and lBottomBound the upper
-        // one, as Mathf.Clamp expects.
-        float lTopBound = lBottomRight.y + sr.sprite.bounds.size.y / 2;
-        float lBottomBound = lTopLeft.y - sr.sprite.bounds.size.y / 2;
-        var lClampedPos = new Vector3(Mathf.Clamp(transform.position.x, lLeftBound, lRightBound), Mathf.Clamp(transform.position.y, lTopBound, lBottomBound), transform.position.z);
+        float lBottomBound = lBottomRight.y + sr.sprite.bounds.size.y / 2;
+        float lTopBound = lTopLeft.y - sr.sprite.bounds.size.y / 2;
+        var lClampedPos = new Vector3(Mathf.Clamp(transform.position.x, lLeftBound, lRightBound), Mathf.Clamp(transform.position.y, lBottomBound, lTopBound), transform.position.z);
         transform.position = lClampedPos;
 
     }
