@@ -9,7 +9,7 @@ public class DemoAssignedPlayerColor : MonoBehaviour
 
     private void Start()
     {
-        owner = GetComponent<Character>() as Character;
+        owner = GetComponent<Character>();
 
         // Assign runs when the Character's player-created notification fires, not at Start.
         owner.playerCreatedDelegates.Add(new Character.PlayerCreatedNotify(Assign));

@@ -9,7 +9,7 @@ public class DemoControlMapping : MonoBehaviour
 
 	private void Start()
 	{
-		sr = GetComponent<SpriteRenderer>() as SpriteRenderer;
+		sr = GetComponent<SpriteRenderer>();
 	}
 
     /// <summary>

@@ -41,7 +41,7 @@ public class EnhancedUIScene : MonoBehaviour {
 
 		if (buttons.ContainsKey(eButtonChoice.left))
 		{
-			(buttons[eButtonChoice.left] as EnhancedUIButton).highlighted();
+			buttons[eButtonChoice.left].highlighted();
 		}
 	}
 
