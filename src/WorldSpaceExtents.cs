@@ -44,7 +44,6 @@ public class WorldSpaceExtents : MonoBehaviour
 		upperLeftScreenSpace.x = Mathf.Clamp(upperLeftScreenSpace.x, 0, Screen.width);
 		upperLeftScreenSpace.y = Mathf.Clamp(upperLeftScreenSpace.y, 0, Screen.height);
 		
-		Rect retVal = new Rect(upperLeftScreenSpace.x, upperLeftScreenSpace.y, bottomRightScreenSpace.x, bottomRightScreenSpace.y);
-		return retVal;
+		return new Rect(upperLeftScreenSpace.x, upperLeftScreenSpace.y, bottomRightScreenSpace.x, bottomRightScreenSpace.y);
 	}
 }
