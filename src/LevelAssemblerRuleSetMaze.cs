@@ -681,7 +681,7 @@ public class LevelAssemblerRuleSetMaze : LevelAssemblerRuleSetBase
 
 	bool IsWithinBounds(Vector2 point, Rect bounds)
 	{
-		bool retVal = point.x == Mathf.Clamp(point.x, (float)bounds.xMin, (float)bounds.xMax) && point.y == Mathf.Clamp(point.y, (float)bounds.yMin, (float)bounds.yMax);
+		bool retVal = point.x == Mathf.Clamp(point.x, bounds.xMin, bounds.xMax) && point.y == Mathf.Clamp(point.y, bounds.yMin, bounds.yMax);
 
 		return retVal;
 	}
