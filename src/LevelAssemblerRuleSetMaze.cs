@@ -592,7 +592,7 @@ public class LevelAssemblerRuleSetMaze : LevelAssemblerRuleSetBase
             }
         }
 
-        List<iVector2> path = pather.GeneratePath(
+        return pather.GeneratePath(
             grid,
             pStart,
             pEnd,
@@ -643,7 +643,6 @@ public class LevelAssemblerRuleSetMaze : LevelAssemblerRuleSetBase
             },
             (iVector2 v) => { return new Vector2(v.x - pEnd.x, v.y - pEnd.y).sqrMagnitude; }
        );
-        return path;
     }
 
 	void IterateDestruction()
@@ -681,9 +680,7 @@ public class LevelAssemblerRuleSetMaze : LevelAssemblerRuleSetBase
 
 	bool IsWithinBounds(Vector2 point, Rect bounds)
 	{
-		bool retVal = point.x == Mathf.Clamp(point.x, bounds.xMin, bounds.xMax) && point.y == Mathf.Clamp(point.y, bounds.yMin, bounds.yMax);
-
-		return retVal;
+		return point.x == Mathf.Clamp(point.x, bounds.xMin, bounds.xMax) && point.y == Mathf.Clamp(point.y, bounds.yMin, bounds.yMax);
 	}
 
 	//        loop through all tiles in random order
