@@ -74,8 +74,7 @@ public class PrefabInstansiator : MonoBehaviour
 	/// </summary>
 	public Object InstansiatePrefab()
 	{
-		GameObject p = prefab;
-		Object spawned = NetworkManager.InstansiateAsTransient(p, transform.position, transform.rotation, 0);
+		Object spawned = NetworkManager.InstansiateAsTransient(prefab, transform.position, transform.rotation, 0);
 		GameObject spawnedGO = spawned as GameObject;
 		
 		// spawnedGO is null if the spawn did not return a GameObject, which this line does not
