@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Holds a height value for a tile. The shown code does not read it.
+/// Holds a height value for a tile: the next chunk of its row sits that much higher.
 /// </summary>
 public class TileAscentIndicator : MonoBehaviour {
     public float ascent;
