@@ -339,7 +339,7 @@ public class QuestBuddyUI : MonoBehaviour {
 				nameIfNeeded = quest.destructibleOverridePrefabs[0].GetComponent<DestructibleComponent>().m_displayName;
 			if(quest.requiredEvents[0] == QuestManager.eQuestEvent.EliteKilled)
 				nameIfNeeded = LocalizableText.GetLocalizedText("enemy_eliteName");
-			if(quest.requiredEvents[0] == QuestManager.eQuestEvent.RegularKilled)
+			if(quest.requiredEvents[0] == QuestManager.eQuestEvent.EnemyKilled)
 				nameIfNeeded = LocalizableText.GetLocalizedText("enemy_regularName");
 			
 			qpts.Init(quest.requiredEventsQty[0], nameIfNeeded, quest.requiredEvents[0]);

@@ -17,8 +17,7 @@ public class QuestManager : MonoBehaviour
         GunFired,
         FoundRiduclousTreasure,
         SmashedDestructible,
-        None,
-        RegularKilled = EnemyKilled
+        None
     }
 
     public static QuestManager staticReference;
