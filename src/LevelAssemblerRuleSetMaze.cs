@@ -544,10 +544,10 @@ public class LevelAssemblerRuleSetMaze : LevelAssemblerRuleSetBase
 
                 wx.PopulateBranch(info);
 
-                GameObject transitPoint = NetworkManager.instance.InstansiateRPC(Quartet.instance.transitAnimResource, tileGrid[endPoint.x, endPoint.y].transform.position, Quaternion.identity);
+                GameObject transitPoint = NetworkManager.staticManager.InstansiateRPC(Quartet.instance.transitAnimResource, tileGrid[endPoint.x, endPoint.y].transform.position, Quaternion.identity);
                 transitPoint.transform.parent = tileGrid[endPoint.x, endPoint.y].transform;
 
-                GameObject birthSite = NetworkManager.instance.InstansiateRPC(Quartet.instance.birthSite, tileGrid[winner.loc.x, winner.loc.y].transform.position, Quaternion.identity);
+                GameObject birthSite = NetworkManager.staticManager.InstansiateRPC(Quartet.instance.birthSite, tileGrid[winner.loc.x, winner.loc.y].transform.position, Quaternion.identity);
                 birthSite.transform.parent = tileGrid[winner.loc.x, winner.loc.y].transform;
             }
 

@@ -14,7 +14,6 @@ public class NetworkManager : MonoBehaviour {
 	const string kHelpTextName = "helpText";
 
 	public static NetworkManager staticManager;
-	public static NetworkManager instance { get { return staticManager; } }
 	public bool DEBUG_shouldAutoStartServer;
 	public GameObject playerPrefab;
 	public GameObject spawner;
