@@ -43,7 +43,6 @@ public class LevelAssembler : MonoBehaviour
     public enum eAssemblerState
     {
         WaitingToAssemble,
-        NeedsAssembly = WaitingToAssemble,
         Assembling,
         AssemblyComplete,
         Destroying,

@@ -69,7 +69,7 @@ public class LevelAssemblerRuleSetMaze : LevelAssemblerRuleSetBase
 
 	void Update()
 	{
-		if (state == LevelAssembler.eAssemblerState.NeedsAssembly)
+		if (state == LevelAssembler.eAssemblerState.WaitingToAssemble)
 		{
 			_state = LevelAssembler.eAssemblerState.Assembling;
 			StartCoroutine(BuildLevel());
