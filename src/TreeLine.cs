@@ -91,10 +91,10 @@ public class TreeLine : MonoBehaviour {
         {
             g.a = 0.25f;
             Gizmos.color = g;
-            Vector3 doughnut = transform.position;
-            doughnut.y ++;
-            doughnut.x += -m_size/2f + position;
-            Gizmos.DrawCube(doughnut, treeSize);
+            Vector3 tickPosition = transform.position;
+            tickPosition.y ++;
+            tickPosition.x += -m_size/2f + position;
+            Gizmos.DrawCube(tickPosition, treeSize);
             // Gizmo ticks are spaced 1/|treesPerUnit| apart; a density of zero makes the step
             // infinite, so only one tick is drawn.
             position += 1f/Mathf.Abs(m_treesPerUnit);
